@@ -1,0 +1,8 @@
+namespace Tornelio.Data.Adapters
+{
+    public enum ListMode
+    {
+        Alphabetical,
+        LastModified
+    }
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Data
+{
+    public delegate void EmailGenerationHandler(GeneratedEmailResult result);
+}

@@ -1,0 +1,9 @@
+namespace Tornelio.Data
+{
+    public enum SearchItemType
+    {
+        Recipe,
+        Menu,
+        Tag
+    }
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Data
+{
+    public delegate void ShareLinkGenerationHandler(string url);
+}

@@ -1,0 +1,15 @@
+using SQLite;
+
+namespace Tornelio.Data
+{
+	public class Tag
+	{
+		[PrimaryKey, AutoIncrement]
+		public int Id { get; private set; }
+		
+		[Indexed]
+		public int RemoteId { get; set; }
+		
+		public string Text { get; set; }
+	}
+}

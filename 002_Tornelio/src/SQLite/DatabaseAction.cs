@@ -1,0 +1,6 @@
+using System;
+
+namespace SQLite
+{
+    public delegate void DatabaseAction(object obj, Type type);
+}

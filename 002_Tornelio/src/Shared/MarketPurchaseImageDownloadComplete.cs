@@ -1,0 +1,4 @@
+namespace Tornelio.Shared
+{
+    public delegate void MarketPurchaseImageDownloadComplete(string path, string purchaseId);
+}

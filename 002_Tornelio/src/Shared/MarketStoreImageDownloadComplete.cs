@@ -1,0 +1,4 @@
+namespace Tornelio.Shared
+{
+    public delegate void MarketStoreImageDownloadComplete(string path, int publicationId);
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Email
+{
+    public delegate void GenerateSelfSentEmailCompletedEventHandler(object sender, GenerateSelfSentEmailCompletedEventArgs args);
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Email
+{
+    public delegate void GenerateSelfSentEmailForSiteCompletedEventHandler(object sender, GenerateSelfSentEmailForSiteCompletedEventArgs args);
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Email
+{
+    public delegate void GenerateShareUrlCompletedEventHandler(object sender, GenerateShareUrlCompletedEventArgs args);
+}

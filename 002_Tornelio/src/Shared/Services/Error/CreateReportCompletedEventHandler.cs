@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Error
+{
+    public delegate void CreateReportCompletedEventHandler(object sender, CreateReportCompletedEventArgs args);
+}

@@ -1,0 +1,6 @@
+using System.ComponentModel;
+
+namespace Tornelio.Shared.Services.Shopping
+{
+    public delegate void ClearShoppingListCompletedEventHandler(object sender, AsyncCompletedEventArgs args);
+}

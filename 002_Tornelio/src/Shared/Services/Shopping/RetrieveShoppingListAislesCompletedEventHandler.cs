@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Shopping
+{
+    public delegate void RetrieveShoppingListAislesCompletedEventHandler(object sender, RetrieveShoppingListAislesCompletedEventArgs args);
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Shopping
+{
+    public delegate void UpdateShoppingListCompletedEventHandler(object sender, UpdateShoppingListCompletedEventArgs args);
+}

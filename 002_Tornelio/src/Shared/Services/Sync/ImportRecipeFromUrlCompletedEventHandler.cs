@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Sync
+{
+    public delegate void ImportRecipeFromUrlCompletedEventHandler(object sender, ImportRecipeFromUrlCompletedEventArgs args);
+}

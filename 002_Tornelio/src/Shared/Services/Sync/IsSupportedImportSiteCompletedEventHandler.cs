@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Sync
+{
+    public delegate void IsSupportedImportSiteCompletedEventHandler(object sender, IsSupportedImportSiteCompletedEventArgs args);
+}

@@ -1,0 +1,4 @@
+namespace Tornelio.Shared.Services.Sync
+{
+    public delegate void RetrieveScheduleCompletedEventHandler(object sender, RetrieveScheduleCompletedEventArgs args);
+}

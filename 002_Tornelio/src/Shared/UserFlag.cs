@@ -1,0 +1,7 @@
+namespace Tornelio.Shared
+{
+    public enum UserFlag
+    {
+        USAF = 0x0001
+    }
+}

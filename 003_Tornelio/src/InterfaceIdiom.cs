@@ -1,0 +1,11 @@
+namespace Tornelio
+{
+	/// <summary>
+	/// Interface idiom.
+	/// </summary>
+	public enum InterfaceIdiom
+	{
+		Phone,
+		Tablet
+	}
+}
