@@ -26,6 +26,7 @@ using System.Security.Cryptography;
 
 namespace Tornelio
 {
+    [Application]
     public class TornelioApplication : Application, ISharedPreferencesOnSharedPreferenceChangeListener, IFacebookLoginHandler
     {
         #region fields

@@ -119,7 +119,7 @@ namespace Android.Support.V4.View
 		internal abstract void InstantiateItem(ViewPager container, int position);
 	}
 
-	/// <summary>Shows one page at a time; the pages next to the current one are made ahead of time.</summary>
+	/// <summary>Shows one page at a time; the pages next to the current one are made ahead of time (at layout, after the adapter is set).</summary>
 	public class ViewPager : ViewGroup
 	{
 		PagerAdapter _Adapter;
@@ -138,7 +138,7 @@ namespace Android.Support.V4.View
 				_Adapter = value;
 				_Made.Clear();
 				_Current = 0;
-				MakePages();
+				Post(MakePages);
 			}
 		}
 
