@@ -70,11 +70,11 @@ namespace Android.Content
 		public const string ActionSearch = "android.intent.action.SEARCH";
 		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-		public const string ActionChooser = "android.intent.action.CHOOSER";
+		internal const string ActionChooser = "android.intent.action.CHOOSER";
 		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
-		public const string ExtraIntent = "android.intent.extra.INTENT";
-		public const string ExtraTitle = "android.intent.extra.TITLE";
+		internal const string ExtraIntent = "android.intent.extra.INTENT";
+		internal const string ExtraTitle = "android.intent.extra.TITLE";
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
 
 		/// <summary>The activity class the intent names, if it names one.</summary>
