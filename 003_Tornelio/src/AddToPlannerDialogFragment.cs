@@ -74,7 +74,7 @@ namespace Tornelio
 			string positiveTitle = "Add";
 			var rotation = Activity.WindowManager.DefaultDisplay.Rotation;
 			bool portrait = rotation == SurfaceOrientation.Rotation0 || rotation == SurfaceOrientation.Rotation180;
-			if (TornelioApplication.DeviceIdiom == TargetIdiom.Phone && !portrait)
+			if (TornelioApplication.DeviceIdiom == InterfaceIdiom.Phone && !portrait)
 			{
 				// Don't show title in landscape
 				positiveTitle = "Add to Planner";

@@ -179,7 +179,7 @@ namespace Tornelio
 				{
 					// Only removals are handled; added or changed tags are not pushed into the
 					// list.
-					if (modtag.Type == DatabaseModificationType.Removed)
+					if (modtag.Type == DatabaseModificationType.Delete)
 					{
 						var item = _Adapter.Tags.SingleOrDefault(s => s.Tag.Id == modtag.Item.Id);
 						if (item != null){

@@ -23,7 +23,7 @@ using Microsoft.AppCenter.Crashes;
 
 using Tornelio.Data;
 using Tornelio.Shared;
-using Tornelio.Shared.UserSettings;
+using static Tornelio.Shared.UserSettings;
 using Tornelio.Timers;
 using System.Web;
 using System.Timers;
@@ -1325,8 +1325,8 @@ namespace Tornelio
 		{
 			PepperApp.RunOnUIThread(() => {
 				
-				string text = state == SynchronizationState.SendItem ? "Sending " : "Downloading ";
-				if (PepperApp.SyncManager.DataType == SynchronizationDataType.All)
+				string text = state == SynchronizationState.UpdatingServer ? "Sending " : "Downloading ";
+				if (PepperApp.SyncManager.DataType == SynchronizationDataType.None)
 				{
 					text = "Synchronizing...";
 				}
@@ -1340,7 +1340,7 @@ namespace Tornelio
 						case SynchronizationDataType.Menus:
 							text += "Menus";
 							break;
-						case SynchronizationDataType.Planner:
+						case SynchronizationDataType.CookingSchedule:
 							text += "Planner";
 							break;
 						case SynchronizationDataType.ShoppingList:
@@ -1366,7 +1366,7 @@ namespace Tornelio
 			PepperApp.RunOnUIThread(() => {
 
                 // check result
-                if (result == SynchronizationResult.Forbidden)
+                if (result == SynchronizationResult.InvalidCredentials)
                 {
                     Dialog prompt = new Dialog(this);
                     prompt.SetTitle("Incorrect password");

@@ -137,21 +137,21 @@ namespace Tornelio
 					this.Finish();
 					Utility.Log("loginactivity.logincomplete, success, afterfinish");
 					break;
-				case LoginResult.LockedOutNotVerified:
+				case LoginResult.AccountLocked:
 					Utility.Log("loginactivity.logincomplete, locked");
 					ShowError("Your account is locked, please verify your email address.");
 					break;
-				case LoginResult.WrongPassword:
+				case LoginResult.IncorrectPassword:
 				case LoginResult.UnknownEmail:
 					Utility.Log("loginactivity.logincomplete, incorrectpass/unknownemail");
 					ShowError("That email address and password combination is not valid. Please try again.");
 					break;
-				case LoginResult.PrivateServerNotReachable:
+				case LoginResult.InvalidPrivateServer:
 					Utility.Log("loginactivity.logincomplete, privateserver");
 					ShowError("Private server not found, please contact your administrator.");
 					break;
 				// Error and any unlisted result share the generic message.
-				case LoginResult.Error:
+				case LoginResult.UnknownError:
 				default:
 					Utility.Log("loginactivity.logincomplete, default");
 					ShowError("An unknown login error has occurred. Please try again.");

@@ -127,7 +127,7 @@ namespace Tornelio
 						ModCount++;
 						if (SplitView) {
 
-							if (mod.Type == DatabaseModificationType.Deleted) {
+							if (mod.Type == DatabaseModificationType.Delete) {
 								Utility.Log ("Finish from recipe menu modified handler");
 								HomeActivity.Instance.ActiveMenuDeleted ();
 								ClearSelection ();
@@ -259,10 +259,10 @@ namespace Tornelio
 				var menu = new PopupMenu (Activity, view);
 				menu.MenuInflater.Inflate (Resource.Menu.popupmenu_sort, menu.Menu);
 
-				if (PepperApp.MenusListMode == ListMode.AtoZ) {
+				if (PepperApp.MenusListMode == ListMode.Alphabetical) {
 					var item = menu.Menu.FindItem (Resource.Id.mnuAtoZ);
 					item.SetChecked (true);
-				} else if (PepperApp.MenusListMode == ListMode.Recent) {
+				} else if (PepperApp.MenusListMode == ListMode.LastModified) {
 					var item = menu.Menu.FindItem (Resource.Id.mnuRecent);
 					item.SetChecked (true);
 				}
@@ -271,12 +271,12 @@ namespace Tornelio
 				{
 					var item = e.Item;
 					if (item.ItemId == Resource.Id.mnuAtoZ) {
-						MenuListAdapter.Mode = PepperApp.MenusListMode = ListMode.AtoZ;
+						MenuListAdapter.Mode = PepperApp.MenusListMode = ListMode.Alphabetical;
 						MenuListAdapter.Ascending = PepperApp.MenusAscending = true;
 						MenuListAdapter.NotifyDataSetChanged ();
 						UpdateMenuListChecked ();
 					} else if (item.ItemId == Resource.Id.mnuRecent) {
-						MenuListAdapter.Mode = PepperApp.MenusListMode = ListMode.Recent;
+						MenuListAdapter.Mode = PepperApp.MenusListMode = ListMode.LastModified;
 						MenuListAdapter.Ascending = PepperApp.MenusAscending = false;
 						MenuListAdapter.NotifyDataSetChanged ();
 						UpdateMenuListChecked ();

@@ -70,11 +70,11 @@ namespace Tornelio
 
             var detailTitle = "Morning";
 
-            if (Meal == MealType.MidDay)
+            if (Meal == MealType.Lunch)
             {
                 detailTitle = "Mid-Day";
             }
-            else if (Meal == MealType.Evening)
+            else if (Meal == MealType.Dinner)
             {
                 detailTitle = "Evening";
             }

@@ -84,7 +84,7 @@ namespace Tornelio {
 				if (mod != null && Activity != null) {
 					Activity.RunOnUiThread(() => {
 						// Handle recipe removals in the detail view
-						if (mod.Type == Tornelio.Data.DatabaseModificationType.Removed) {
+						if (mod.Type == Tornelio.Data.DatabaseModificationType.Delete) {
 							Utility.Log("Finish from recipe detail modified handler");
 							HomeActivity.Instance.ActiveRecipeDeleted();
 						} else {

@@ -101,22 +101,22 @@ namespace Tornelio
 			if (PepperApp.SortIndex == 0)
 			{
 				_RecipeAdapter.Ascending = true;
-				_RecipeAdapter.Mode = ListMode.ByTitle;
+				_RecipeAdapter.Mode = ListMode.Alphabetical;
 			}
 			else if (PepperApp.SortIndex == 1)
 			{
 				_RecipeAdapter.Ascending = false;
-				_RecipeAdapter.Mode = ListMode.ByTitle;
+				_RecipeAdapter.Mode = ListMode.Alphabetical;
 			}
 			else if (PepperApp.SortIndex == 2)
 			{
 				_RecipeAdapter.Ascending = false;
-				_RecipeAdapter.Mode = ListMode.ByModifiedDate;
+				_RecipeAdapter.Mode = ListMode.LastModified;
 			}
 			else if (PepperApp.SortIndex == 3)
 			{
 				_RecipeAdapter.Ascending = true;
-				_RecipeAdapter.Mode = ListMode.ByModifiedDate;
+				_RecipeAdapter.Mode = ListMode.LastModified;
 			}
 			
 			var tags = new List<Tag>();

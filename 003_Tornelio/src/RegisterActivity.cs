@@ -216,7 +216,7 @@ namespace Tornelio
 					Finish();
 
 					break;
-				case RegisterResult.AlreadyExists:
+				case RegisterResult.EmailInUse:
 					this.ShowError("That email address is already registered with another account. Please try again.");
 					break;
 				case RegisterResult.InvalidEmail:
@@ -225,7 +225,7 @@ namespace Tornelio
 				case RegisterResult.InvalidPassword:
 					ShowError("The password you entered is not valid. Please enter at least 5 letters or numbers to create a valid password.");
 					break;
-				case RegisterResult.InvalidAppId:
+				case RegisterResult.InvalidPrivateServer:
 					ShowError("Private server not found, please contact your administrator.");
 					break;
 				default:

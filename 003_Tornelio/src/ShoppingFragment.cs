@@ -93,7 +93,7 @@ namespace Tornelio
 		void UpdateUnsortedLabel()
 		{
 			if (_UnsortedLabel != null) {
-				if (PepperApp.ShoppingListMode == ShoppingListMode.BySection) {
+				if (PepperApp.ShoppingListMode == ShoppingListMode.ByAisle) {
 					_UnsortedLabel.Text = "UNSORTED ITEMS";
 				} else {
 					_UnsortedLabel.Text = "NON-RECIPE ITEMS";
@@ -146,7 +146,7 @@ namespace Tornelio
 				PopupMenu popup = new PopupMenu(Activity, menuButton);
 				popup.MenuInflater.Inflate(Resource.Menu.shopping_sort_popup, popup.Menu);
 
-				if (_Adapter.Mode == ShoppingListMode.BySection) 
+				if (_Adapter.Mode == ShoppingListMode.ByAisle) 
 				{
 					var mergedMode = popup.Menu.FindItem(Resource.Id.action_sort_merged);
 					mergedMode.SetChecked (true);
@@ -161,9 +161,9 @@ namespace Tornelio
 				{
 					var item = e.Item;
 					
-					if(item.ItemId == Resource.Id.action_sort_merged && PepperApp.ShoppingListMode != ShoppingListMode.BySection) 
+					if(item.ItemId == Resource.Id.action_sort_merged && PepperApp.ShoppingListMode != ShoppingListMode.ByAisle) 
 					{
-						ChangeSort(ShoppingListMode.BySection);
+						ChangeSort(ShoppingListMode.ByAisle);
 					}
 					else if(item.ItemId == Resource.Id.action_sort_by_recipe && PepperApp.ShoppingListMode != ShoppingListMode.ByRecipe) 
 					{
@@ -274,7 +274,7 @@ namespace Tornelio
 									}
 								}
 
-								_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.BySection ? _UnsortedItems : _NonRecipeIems);
+								_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems);
 								_UnsortedAdapter.NotifyDataSetChanged();
 
 								_Adapter.DeleteItem(groupPos, childPos);
@@ -325,7 +325,7 @@ namespace Tornelio
 
 			_UnsortedItems = PepperApp.ShoppingData.UnsortedItems;
 			_NonRecipeIems = PepperApp.ShoppingData.NonRecipeItems;
-			_UnsortedAdapter = new Tornelio.Data.ShoppingListUnsortedAdapter(Activity, PepperApp.ShoppingListMode == ShoppingListMode.BySection ? _UnsortedItems : _NonRecipeIems, Resource.Layout.shopping_item_unsorted, Resource.Id.shopping_item_text, Resource.Id.shopping_item_quantity, Resource.Drawable.bg_item);
+			_UnsortedAdapter = new Tornelio.Data.ShoppingListUnsortedAdapter(Activity, PepperApp.ShoppingListMode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems, Resource.Layout.shopping_item_unsorted, Resource.Id.shopping_item_text, Resource.Id.shopping_item_quantity, Resource.Drawable.bg_item);
 			_UnsortedList.Adapter = _UnsortedAdapter;
 			_UnsortedAdapter.NotifyDataSetChanged();
 			_UnsortedList.InvalidateViews();
@@ -619,7 +619,7 @@ namespace Tornelio
 				
 				_UnsortedItems.Add(item);
 				_NonRecipeIems.Add (item);
-				_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.BySection ? _UnsortedItems : _NonRecipeIems);
+				_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems);
 				_UnsortedAdapter.NotifyDataSetChanged();
 
 				ShoppingAnalyzerQueue.AnalyzeItem (item);
@@ -660,7 +660,7 @@ namespace Tornelio
 		
 		void ExpandSorted()
 		{
-			int size = _Adapter.Mode == ShoppingListMode.BySection ? _Adapter.ItemsByAisle.Count : _Adapter.RecipeIds.Count;
+			int size = _Adapter.Mode == ShoppingListMode.ByAisle ? _Adapter.ItemsByAisle.Count : _Adapter.RecipeIds.Count;
 			
 			for(var i=0; i<size; i++)
 			{
@@ -707,7 +707,7 @@ namespace Tornelio
 		public object GetAdapterItem(int groupPos, int childPos) {
 			object ret;
 
-			if (_Adapter.Mode == ShoppingListMode.BySection) {
+			if (_Adapter.Mode == ShoppingListMode.ByAisle) {
 				ret = _Adapter.ItemsByAisle[groupPos].Items[childPos];
 			} else {
 				ret = _Adapter.ItemsByRecipeId[_Adapter.RecipeIds[groupPos]][childPos];

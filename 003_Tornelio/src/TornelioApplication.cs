@@ -13,7 +13,6 @@ using Tornelio.Data.Adapters;
 using System.Timers;
 using Android.Content;
 using Tornelio.Timers;
-using Tornelio.Data.WebServices;
 using Android.Media;
 using System.Net;
 using Android.Views;
@@ -484,10 +483,10 @@ namespace Tornelio
                     this.RunShoppingDataWorker();
             };
 
-            ShoppingListMode = ShoppingListMode.CondensedByAisle;
+            ShoppingListMode = ShoppingListMode.ByAisle;
 
             // build default list modes
-            MenusListMode = ListMode.Compact;
+            MenusListMode = ListMode.Alphabetical;
 
             MenusAscending = true;
 
@@ -773,7 +772,7 @@ namespace Tornelio
         {
             UserSettings.Settings.FirstSync = false;
 
-            if (result == SynchronizationResult.Success || result == SynchronizationResult.RemoteChangesMerged)
+            if (result == SynchronizationResult.Success)
             {
                 RunShoppingDataWorker();
             }

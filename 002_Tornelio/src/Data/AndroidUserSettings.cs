@@ -97,6 +97,20 @@ namespace Tornelio.Data
 			}
 		}
 
+		public bool AllowRemoteTimers
+		{
+			get
+			{
+				return Global.GetBoolean("allowRemoteTimers", false);
+			}
+			set
+			{
+				ISharedPreferencesEditor e = Global.Edit();
+				e.PutBoolean("allowRemoteTimers", value);
+				e.Commit();
+			}
+		}
+
 		public string PrivateServerId
 		{
 			get

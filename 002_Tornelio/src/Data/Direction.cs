@@ -9,7 +9,7 @@ namespace Tornelio.Data
   public class Direction
   {
     [PrimaryKey, AutoIncrement]
-    public int Id { get; private set; }
+    public int Id { get; set; }
 
     [Indexed]
     public int GroupId { get; set; }

@@ -11,7 +11,7 @@ namespace Tornelio.Data
   public class DirectionGroup
   {
     [PrimaryKey, AutoIncrement]
-    public int Id { get; private set; }
+    public int Id { get; set; }
 
     [Indexed]
     public int RecipeId { get; set; }

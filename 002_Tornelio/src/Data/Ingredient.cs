@@ -12,7 +12,7 @@ namespace Tornelio.Data
   public class Ingredient
   {
     [PrimaryKey, AutoIncrement]
-    public int Id { get; private set; }
+    public int Id { get; set; }
 
     [Indexed]
     public int GroupId { get; set; }

@@ -12,7 +12,7 @@ namespace Tornelio.Data
 	public partial class RecipeDataContext : SQLite.SQLiteConnection
 	{
 		private static RecipeDataContext _Instance = null;
-		private static string DbUrl { get; set; }
+		internal static string DbUrl { get; private set; }
 		public static RecipeDataContext Instance
 		{
 			get
@@ -43,7 +43,7 @@ namespace Tornelio.Data
 		/// </summary>
 		private bool _ParserAttached = false;
 
-		private RecipeDataContext(string url) : base(url)
+		private RecipeDataContext(string url) : base(new SQLite.SQLiteConnectionString(url, SQLite.SQLiteOpenFlags.ReadWrite | SQLite.SQLiteOpenFlags.Create | SQLite.SQLiteOpenFlags.FullMutex, false, dateTimeStringFormat: "yyyy-MM-dd HH:mm:ss"))
 		{
 			InitializeDatabase();
 
@@ -1244,7 +1244,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var s = sort == RecipeListSort.Title ? "NormalizedTitle" : "LastModified";
+				var s = sort == RecipeListSort.Alphabetical ? "NormalizedTitle" : "LastModified";
 				string query = string.Empty;
 				string favFilter = favoritesOnly ? " AND Favorite = 1" : string.Empty;
 				string tagTable = string.Empty;
@@ -1442,7 +1442,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var s = sort == MenuListSort.Title ? "NormalizedTitle" : "LastModified";
+				var s = sort == MenuListSort.Alphabetical ? "NormalizedTitle" : "LastModified";
 				var query = string.Format("SELECT * FROM Menu WHERE NormalizedTitle LIKE ? AND DeletedLocally = 0 ORDER BY {0}{1}", s, ascending ? "" : " desc");
 				object[] args = { letter + "%" };
 				if (letter == "#")

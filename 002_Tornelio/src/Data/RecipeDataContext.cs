@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Graphics;
-using Android.Util;
 using Tornelio.Api;
 using SQLite;
 

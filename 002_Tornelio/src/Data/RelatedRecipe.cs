@@ -8,7 +8,7 @@ namespace Tornelio.Data
 	public class RelatedRecipe
 	{
 		[PrimaryKey, AutoIncrement]
-		public int Id { get; private set; }
+		public int Id { get; set; }
 		
 		[Indexed]
 		public int RemoteId { get; set; }

@@ -6,7 +6,7 @@ namespace Tornelio.Data
 	public class ShoppingList
 	{
 		[PrimaryKey, AutoIncrement]
-		public int Id { get; private set; }
+		public int Id { get; set; }
 		public int RemoteId { get; set; }
 		public DateTime CreatedUTC { get; set; }
 		

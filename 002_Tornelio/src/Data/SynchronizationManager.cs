@@ -1929,7 +1929,7 @@ namespace Tornelio.Data
                                     try
                                     {
                                         var wc = new WebClient();
-                                        wc.DownloadFile(shoppingHasUpdates.ParserPackageUrl, Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/shoppingtemp.db");
+                                        wc.DownloadFile(shoppingHasUpdates.ParserPackageUrl, RecipeDataContext.DbUrl + "/shoppingtemp.db");
                                         UserSettings.Settings.ShoppingParserSynchronizationToken = shoppingHasUpdates.ParserPackageToken;
                                         RecipeDataContext.UpdateShoppingDbFile();
                                     }

@@ -5,7 +5,7 @@ namespace Tornelio.Data
 	public class Tag
 	{
 		[PrimaryKey, AutoIncrement]
-		public int Id { get; private set; }
+		public int Id { get; set; }
 		
 		[Indexed]
 		public int RemoteId { get; set; }

@@ -7,10 +7,6 @@ using Tornelio.Data;
 
 namespace Tornelio.Shared
 {
-	// events...
-	public delegate void ShoppingItemAnalyzed(ShoppingListItem item, bool analyzed);
-	public delegate void IngredientAnalyzed(Ingredient ing, bool analyzed);
-
 	/// <summary>
 	/// Background queue of ingredients or shopping list items to analyze
 	/// </summary>

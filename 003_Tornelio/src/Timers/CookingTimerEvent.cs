@@ -1,7 +1,6 @@
 using Android.Views;
 using Android.OS;
 
-using Tornelio.Fragments;
 
 namespace Tornelio.Timers
 {

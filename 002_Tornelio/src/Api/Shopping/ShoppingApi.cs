@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Tornelio.Data;
-using Tornelio.Shared.UserSettings;
+using static Tornelio.Shared.UserSettings;
 
 namespace Tornelio.Api.Shopping
 {

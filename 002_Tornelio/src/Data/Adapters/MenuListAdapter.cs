@@ -84,7 +84,7 @@ namespace Tornelio.Data.Adapters
 			{
 				//Load incrementally
 				Menu[] menus = null;
-				if(this.Mode == ListMode.Title)
+				if(this.Mode == ListMode.Alphabetical)
 					menus = RecipeDataContext.Instance.GetMenuListByTitle(this._MenuCache.Count, this.Ascending);
 				else
 					menus = RecipeDataContext.Instance.GetMenuListByDate(this._MenuCache.Count, this.Ascending);
@@ -110,7 +110,7 @@ namespace Tornelio.Data.Adapters
 					break;
 
 				Menu[] menus = null;
-				if(this.Mode == ListMode.Title)
+				if(this.Mode == ListMode.Alphabetical)
 					menus = RecipeDataContext.Instance.GetMenuListByTitle(this._MenuCache.Count, this.Ascending);
 				else
 					menus = RecipeDataContext.Instance.GetMenuListByDate(this._MenuCache.Count, this.Ascending);
