@@ -139,6 +139,7 @@ namespace Android.OS
 		internal static readonly Looper Main = new Looper();
 
 		readonly BlockingCollection<Action> _Queue = new BlockingCollection<Action>();
+		int _Pending;
 		internal Thread Thread { get; private set; }
 
 		internal bool IsCurrentThread
@@ -146,17 +147,26 @@ namespace Android.OS
 			get { return Thread == Thread.CurrentThread; }
 		}
 
+		/// <summary>Nothing is queued or running.</summary>
+		internal bool Idle
+		{
+			get { return Volatile.Read(ref _Pending) == 0; }
+		}
+
 		internal void Post(Action action)
 		{
+			Interlocked.Increment(ref _Pending);
 			_Queue.Add(action);
 		}
 
-		/// <summary>Makes the calling thread this looper's thread and runs its queue until Quit.</summary>
+		/// <summary>Makes the calling thread this looper's thread and runs its queue until Quit; what is posted
+		/// through the thread's SynchronizationContext (BackgroundWorker's completions) comes back to it, as on Android.</summary>
 		internal void Loop()
 		{
 			Thread = Thread.CurrentThread;
+			SynchronizationContext.SetSynchronizationContext(new LooperContext(this));
 			foreach (Action action in _Queue.GetConsumingEnumerable())
-				action();
+				Run(action);
 		}
 
 		/// <summary>Runs what is queued now on the calling thread, which becomes this looper's thread.</summary>
@@ -167,15 +177,53 @@ namespace Android.OS
 			Action action;
 			while (_Queue.TryTake(out action))
 			{
-				action();
+				Run(action);
 				count++;
 			}
 			return count;
 		}
 
+		/// <summary>An uncaught exception is printed as the crash it would be; the queue goes on.</summary>
+		void Run(Action action)
+		{
+			try
+			{
+				action();
+			}
+			catch (Exception e)
+			{
+				StandIn.Device.Log("[crash] " + e);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref _Pending);
+			}
+		}
+
 		internal void Quit()
 		{
 			_Queue.CompleteAdding();
+		}
+	}
+
+	/// <summary>Posts to its looper's queue.</summary>
+	internal sealed class LooperContext : SynchronizationContext
+	{
+		readonly Looper _Looper;
+
+		internal LooperContext(Looper looper)
+		{
+			_Looper = looper;
+		}
+
+		public override void Post(SendOrPostCallback d, object state)
+		{
+			_Looper.Post(() => d(state));
+		}
+
+		public override SynchronizationContext CreateCopy()
+		{
+			return this;
 		}
 	}
 

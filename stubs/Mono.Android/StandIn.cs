@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -70,11 +71,9 @@ namespace StandIn
 
 		static void Start(Activity from, Intent intent, int requestCode)
 		{
+			Log("[intent] " + intent);
 			if (intent.Component == null)
-			{
-				Log("[intent] " + intent);
 				return;
-			}
 			ActivityAttribute attribute = intent.Component.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
 			Activity top = Top;
 			Activity existing = null;
@@ -174,7 +173,7 @@ namespace StandIn
 		{
 			get
 			{
-				string path = Path.Combine(Folder, "AndroidManifest.xml");
+				string path = Path.Combine(Path.GetDirectoryName(App.Location), "AndroidManifest.xml");
 				return File.Exists(path) ? XDocument.Load(path).Root : null;
 			}
 		}
@@ -224,12 +223,13 @@ namespace StandIn
 			throw new FileNotFoundException("Resource ID #0x" + id.ToString("x"));
 		}
 
-		/// <summary>The root element of Resources/folder/name.xml, for the resource id given.</summary>
+		/// <summary>The root element of Resources/folder/name.xml, for the resource id given; on a large screen folder-large/ comes first.</summary>
 		internal static XElement Xml(string folder, int id)
 		{
 			string name = Name(id).Item2;
-			string dir = Path.Combine(Folder, folder);
-			string path = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
+			bool large = Resources.Device.Configuration.ScreenLayout >= ScreenLayout.SizeLarge;
+			string path = (large ? new[] { folder + "-large", folder } : new[] { folder }).Select(d => Path.Combine(Folder, d)).Where(Directory.Exists)
+				.SelectMany(d => Directory.GetFiles(d, "*.xml")).FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
 			if (path == null)
 				throw new FileNotFoundException(folder + "/" + name + ".xml is not among the app's resources");
 			return XDocument.Load(path).Root;
