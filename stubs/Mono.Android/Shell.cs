@@ -135,6 +135,8 @@ namespace StandIn
 				case "time":
 					if (args.Length == 0)
 						return command + " needs an id";
+					if (Id(args[0]) == 0)
+						return "there is no id " + args[0] + " in Tornelio.Resource.Id";
 					View view = Find(activity, window, args[0]);
 					if (view == null)
 						return args[0] + " is not on the screen";
