@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 namespace Tornelio.Tests
@@ -13,23 +10,9 @@ namespace Tornelio.Tests
 		[Fact]
 		public void FirstStartShowsTheLoginScreen()
 		{
-			string home = Path.Combine(Path.GetTempPath(), "tornelio-device-" + Guid.NewGuid().ToString("N"));
-			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"")
+			using (var device = new Device())
 			{
-				UseShellExecute = false,
-				RedirectStandardInput = true,
-				RedirectStandardOutput = true,
-				RedirectStandardError = true
-			};
-			start.EnvironmentVariables["HOME"] = home;
-			using (Process device = Process.Start(start))
-			{
-				device.BeginErrorReadLine();
-				device.StandardInput.Write("screen\nquit\n");
-				device.StandardInput.Close();
-				string screen = device.StandardOutput.ReadToEnd();
-				device.WaitForExit();
-				Directory.Delete(home, true);
+				string screen = device.Run("screen");
 
 				Assert.Contains("== LoginActivity ==", screen);
 				Assert.Contains("EditText LoginActivity_Email \"\" hint \"Email\"", screen);

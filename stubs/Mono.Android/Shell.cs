@@ -156,6 +156,9 @@ namespace StandIn
 				case "tap":
 				case "longtap":
 					var group = view as ViewGroup;
+					// The children of a scroll view are those of the one view it scrolls.
+					if (group is ScrollView || group is HorizontalScrollView)
+						group = group.GetChildAt(0) as ViewGroup;
 					if (arg != null)
 					{
 						if (!hasNumber || group == null || group.GetChildAt(number) == null)
@@ -181,7 +184,8 @@ namespace StandIn
 					if (edit == null)
 						return name + " is not a text field";
 					edit.RequestFocus();
-					edit.Type(arg ?? "");
+					// "\n" in the text is the keyboard's return key.
+					edit.Type((arg ?? "").Replace("\\n", "\n"));
 					return null;
 				case "enter":
 					var text = view as TextView;

@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tornelio.Tests
+{
+	/// <summary>
+	/// A device of its own: the app started as example/ starts it, with HOME as its data folder,
+	/// driven by device shell commands.
+	/// </summary>
+	public class Device : IDisposable
+	{
+		public string Home { get; } = Path.Combine(Path.GetTempPath(), "tornelio-device-" + Guid.NewGuid().ToString("N"));
+
+		/// <summary>
+		/// A device whose user logged in before: the account is in its preferences.
+		/// </summary>
+		public static Device LoggedIn(string email = "cook@example.com", string password = "secret")
+		{
+			var device = new Device();
+			Directory.CreateDirectory(Path.Combine(device.Home, "shared_prefs"));
+			File.WriteAllText(Path.Combine(device.Home, "shared_prefs", "tornelio_preferences.xml"),
+				"<map><string name=\"email\">" + email + "</string><string name=\"password\">" + password + "</string></map>");
+			return device;
+		}
+
+		/// <summary>
+		/// Starts the app, runs the commands (one a line) and returns what the shell printed.
+		/// </summary>
+		public string Run(string commands)
+		{
+			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"")
+			{
+				UseShellExecute = false,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true
+			};
+			start.EnvironmentVariables["HOME"] = Home;
+			using (Process device = Process.Start(start))
+			{
+				device.BeginErrorReadLine();
+				device.StandardInput.Write(commands.Replace("\r", "") + "\nquit\n");
+				device.StandardInput.Close();
+				string output = device.StandardOutput.ReadToEnd();
+				device.WaitForExit();
+				return output;
+			}
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(Home))
+				Directory.Delete(Home, true);
+		}
+	}
+}
