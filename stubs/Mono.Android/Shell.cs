@@ -120,6 +120,8 @@ namespace StandIn
 					return OnMenu(activity, window, rest);
 				case "button":
 					return OnButton(window as AlertDialog, rest);
+				case "pick":
+					return OnPick(rest);
 				case "search":
 					SearchView search = activity.OptionsMenu == null ? null : ((Menu)activity.OptionsMenu).Items.Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault();
 					if (search == null)
@@ -144,7 +146,7 @@ namespace StandIn
 						return args[0] + " is hidden";
 					return Touch(command, view, args[0], arg);
 			}
-			return "unknown command " + command + " (screen, tap, longtap, type, enter, menu, button, back, search, seek, date, time, wait, idle, quit)";
+			return "unknown command " + command + " (screen, tap, longtap, type, enter, menu, button, back, pick, search, seek, date, time, wait, idle, quit)";
 		}
 
 		static string Touch(string command, View view, string name, string arg)
@@ -235,6 +237,19 @@ namespace StandIn
 			return null;
 		}
 
+		/// <summary>Answers the waiting picker with the file, as the gallery does when a person picks an image.</summary>
+		static string OnPick(string path)
+		{
+			if (Device.Picking == null)
+				return "nothing waits for a file to be picked";
+			if (!File.Exists(path))
+				return "there is no file " + path;
+			Tuple<Activity, int> picking = Device.Picking;
+			Device.Picking = null;
+			picking.Item1.DeliverResult(picking.Item2, Result.Ok, new Android.Content.Intent(Android.Content.Intent.ActionGetContent).SetData(Android.Net.Uri.Parse(new Uri(Path.GetFullPath(path)).AbsoluteUri)));
+			return null;
+		}
+
 		static string OnMenu(Activity activity, IWindow window, string name)
 		{
 			var popup = window as PopupMenu;
@@ -263,10 +278,25 @@ namespace StandIn
 				return null;
 			}
 			int index = dialog.Items == null ? -1 : Array.FindIndex(dialog.Items, i => string.Equals(i, label, StringComparison.OrdinalIgnoreCase));
+			// A choice of the dialog's own view: the radio button or check box of that label.
+			CompoundButton choice = index < 0 ? Choice(dialog.Content, label) : null;
+			if (choice != null)
+				return Touch("tap", choice, label, null);
 			if (index < 0)
 				return "the dialog has no button or item " + label;
 			dialog.PickItem(index);
 			return null;
+		}
+
+		static CompoundButton Choice(View view, string label)
+		{
+			var choice = view as CompoundButton;
+			if (choice != null)
+				return Shown(choice) && string.Equals(choice.Text, label, StringComparison.OrdinalIgnoreCase) ? choice : null;
+			var group = view as ViewGroup;
+			for (int i = 0; group != null && i < group.ChildCount && choice == null; i++)
+				choice = Choice(group.GetChildAt(i), label);
+			return choice;
 		}
 
 		/// <summary>The id named in the app's Resource.Id, else the framework's ("android:list" or "list").</summary>
@@ -387,6 +417,9 @@ namespace StandIn
 				s.Append(" (selected)");
 			if (!view.Enabled)
 				s.Append(" (disabled)");
+			var image = view as ImageView;
+			if (image != null && image.Drawable != null && image.Drawable.IntrinsicWidth > 0)
+				s.Append(" image " + image.Drawable.IntrinsicWidth + "x" + image.Drawable.IntrinsicHeight);
 			var bar = view as SeekBar;
 			if (bar != null)
 				s.Append(" " + bar.Progress + "/" + bar.Max);

@@ -33,6 +33,8 @@ namespace StandIn
 		internal static Application App;
 		internal static readonly List<Activity> Activities = new List<Activity>();
 		internal static readonly List<IWindow> Windows = new List<IWindow>();
+		/// <summary>The activity and request code waiting for the file a person picks (ACTION_GET_CONTENT), if one waits.</summary>
+		internal static Tuple<Activity, int> Picking;
 
 		internal static Activity Top
 		{
@@ -73,7 +75,12 @@ namespace StandIn
 		{
 			Log("[intent] " + intent);
 			if (intent.Component == null)
+			{
+				// The picker (the gallery) answers when the person picks a file: the shell's pick command.
+				if (intent.Action == Intent.ActionGetContent && from != null && requestCode >= 0)
+					Picking = Tuple.Create(from, requestCode);
 				return;
+			}
 			ActivityAttribute attribute = intent.Component.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
 			Activity top = Top;
 			Activity existing = null;

@@ -311,6 +311,7 @@ namespace Android.Views
 	public abstract class ViewGroup : View, IViewParent
 	{
 		readonly List<View> _Children = new List<View>();
+		static int _GeneratedIds;
 
 		protected ViewGroup(Context context) : base(context)
 		{
@@ -341,6 +342,9 @@ namespace Android.Views
 		{
 			if (child.ParentGroup != null)
 				throw new InvalidOperationException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+			// A radio group gives its radio buttons that have no id one of their own, as Android's does.
+			if (this is Android.Widget.RadioGroup && child is Android.Widget.RadioButton && child.Id == 0)
+				child.Id = ++_GeneratedIds;
 			child.LayoutParameters = @params;
 			child.ParentGroup = this;
 			_Children.Insert(index < 0 ? _Children.Count : index, child);
