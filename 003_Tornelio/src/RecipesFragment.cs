@@ -125,7 +125,7 @@ namespace Tornelio
 			{
 				if (pair.Value)
 				{
-					var t = RecipeDataContext.Instance.GetTagByRemoteId(pair.Key);
+					var t = RecipeDataContext.Instance.Get<Tag>(pair.Key);
 					
 					tags.Add(t);
 				}

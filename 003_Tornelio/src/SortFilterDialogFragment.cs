@@ -75,7 +75,7 @@ namespace Tornelio {
 			var tags = RecipeDataContext.Instance.GetAllTags();
 			var atLeastOneTagIsSelected = false;
 			foreach (var tag in tags) {
-				var key = tag.RemoteId;
+				var key = tag.Id;
 				var tagName = tag.Text.ToLower().Trim();
 				var checkValue = TornelioApplication.Instance.FilterTagBooleans[key];
 				if (checkValue)

@@ -66,7 +66,7 @@ namespace Tornelio
 			var anyTagChecked = false;
 			foreach (var x in tags)
 			{
-				var tagId = x.RemoteId;
+				var tagId = x.Id;
 				var tagText = x.Text.ToLower().Trim();
 				var tagFilterBoolean = TornelioApplication.Instance.FilterTagBooleans[tagId];
 				if (tagFilterBoolean)

@@ -518,9 +518,9 @@ namespace Tornelio
             {
                 bool currentValue = false;
 
-                FilterTagBooleans.TryGetValue(tag.RemoteId, out currentValue);
+                FilterTagBooleans.TryGetValue(tag.Id, out currentValue);
 
-                newTags.Add(tag.RemoteId, currentValue);
+                newTags.Add(tag.Id, currentValue);
             }
 
             FilterTagBooleans = newTags;
