@@ -87,11 +87,15 @@ namespace Tornelio.Data
 		{
 			_InitialSelected.Add(t);
 			Update();
+			this.NotifyDataSetChanged();
 		}
 
 		public void ClickItem(int position)
 		{
 			Tags[position].Checked = !Tags[position].Checked;
+			_InitialSelected.RemoveAll(t => t.Id == Tags[position].Tag.Id);
+			if (Tags[position].Checked)
+				_InitialSelected.Add(Tags[position].Tag);
 			this.NotifyDataSetChanged();
 		}
 	}
