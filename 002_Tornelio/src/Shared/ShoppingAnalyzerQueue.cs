@@ -209,9 +209,9 @@ namespace Tornelio.Shared
 						}
 					}
 
-					Thread.Sleep(1000);
 				}
 				catch { }
+				Thread.Sleep(1000);
 			}
 		}
 		#endregion
