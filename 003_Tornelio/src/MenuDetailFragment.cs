@@ -18,6 +18,7 @@ namespace Tornelio
 		private ArrayAdapter<string> _RecipeAdapter;
 		private ListView _Recipes;
 		private TextView _NoRecipes;
+		private EventHandler<AdapterView.ItemClickEventArgs> _RecipeClick;
 
 		public Data.Menu Menu { get; private set; }
 		public int MenuId { get; private set; }
@@ -98,7 +99,8 @@ namespace Tornelio
 							   select r.Title;
 			_RecipeAdapter = new ArrayAdapter<string>(Activity, Resource.Layout.RecipeItem, recipeTitles.ToArray());
 			_Recipes.Adapter = _RecipeAdapter;
-			_Recipes.ItemClick += (sender, e) =>
+			_Recipes.ItemClick -= _RecipeClick;
+			_Recipes.ItemClick += _RecipeClick = (sender, e) =>
 			{
 				var popup = new PopupMenu(Activity, e.View);
 				popup.MenuInflater.Inflate(Resource.Menu.MenuRecipeItemPopup, popup.Menu);
@@ -106,7 +108,7 @@ namespace Tornelio
 				{
 					lock (RecipeDataContext.Instance)
 					{
-						var menuRecipe = this.Menu.MenuRecipes[e.Position];
+						var menuRecipe = this.Menu.MenuRecipes.First(mr => mr.RecipeId == Menu.Recipes[e.Position].Id);
 						Menu.MenuRecipes.Remove(menuRecipe);
 						RecipeDataContext.Instance.Delete(menuRecipe);
 

@@ -92,7 +92,7 @@ namespace Tornelio
 					menu.MenuItemClick+= (sender2, e2) => 
 					{
 						lock (RecipeDataContext.Instance) {
-							var mr = Menu.MenuRecipes [e.Position];
+							var mr = Menu.MenuRecipes.First (m => m.RecipeId == Menu.Recipes [e.Position].Id);
 							Menu.MenuRecipes.Remove (mr);
 							RecipeDataContext.Instance.Delete (mr);
 							Menu.ModifiedLocally = true;
@@ -253,7 +253,7 @@ namespace Tornelio
 		}
 		public void ShowSortMenu ()
 		{
-			var view = Activity.FindViewById (Resource.Id.menuSort);
+			var view = Activity.FindViewById (Resource.Id.item_home_sort);
 
 			if (view != null) {
 				var menu = new PopupMenu (Activity, view);

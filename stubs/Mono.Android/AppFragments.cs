@@ -178,6 +178,9 @@ namespace Android.App
 			fragment.Id = id;
 			fragment.Tag = tag;
 			fragment.Container = container;
+			// A fragment removed before comes back from the start, as on Android.
+			if (fragment.State == State.Destroyed)
+				fragment.State = State.Initial;
 			Fragments.Add(fragment);
 			if (Activity.State != State.Destroyed)
 				fragment.MoveTo(Target);

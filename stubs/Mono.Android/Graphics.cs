@@ -168,6 +168,8 @@ namespace Android.Graphics.Drawables
 {
 	public abstract class Drawable : Java.Lang.Object
 	{
+		/// <summary>The name of the app's drawable resource it was read from, shown on the screen.</summary>
+		internal string Name;
 		public virtual int IntrinsicWidth { get { return -1; } }
 		public virtual int IntrinsicHeight { get { return -1; } }
 

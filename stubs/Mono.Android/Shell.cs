@@ -155,6 +155,16 @@ namespace StandIn
 			{
 				case "tap":
 				case "longtap":
+					// Numbers before the last go down through children: "tap ID 1 3 2" is child 2 of child 3 of child 1.
+					string[] path = (arg ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					for (int i = 0; i + 1 < path.Length; i++)
+					{
+						var parent = view as ViewGroup;
+						if (!int.TryParse(path[i], out number) || parent == null || (view = parent.GetChildAt(number)) == null)
+							return name + " has no child " + arg;
+					}
+					if (path.Length > 1)
+						hasNumber = int.TryParse(arg = path[path.Length - 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out number);
 					var group = view as ViewGroup;
 					// The children of a scroll view are those of the one view it scrolls.
 					if (group is ScrollView || group is HorizontalScrollView)
@@ -387,6 +397,8 @@ namespace StandIn
 				s.Append(" (selected)");
 			if (!view.Enabled)
 				s.Append(" (disabled)");
+			if (view.Background != null && view.Background.Name != null)
+				s.Append(" [" + view.Background.Name + "]");
 			var bar = view as SeekBar;
 			if (bar != null)
 				s.Append(" " + bar.Progress + "/" + bar.Max);

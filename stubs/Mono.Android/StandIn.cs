@@ -283,8 +283,8 @@ namespace StandIn
 			string name = Name(id).Item2;
 			string path = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
 			if (path != null && XDocument.Load(path).Root.Name.LocalName == "animation-list")
-				return new AnimationDrawable();
-			return new BitmapDrawable();
+				return new AnimationDrawable { Name = name };
+			return new BitmapDrawable { Name = name };
 		}
 	}
 }
