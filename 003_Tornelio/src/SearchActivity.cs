@@ -38,7 +38,7 @@ namespace Tornelio
 		{
 			SetContentView (Resource.Layout.SearchResults);
 			
-			_RecipeId = Intent.GetIntExtra("recipeId", -1);
+			_RecipeId = Intent.GetIntExtra("recipe_id", -1);
 			_Query = Intent.GetStringExtra("query");
 
 			Utility.Log("search query: " + _Query);

@@ -327,25 +327,58 @@ namespace Android.App
 		public void SetLogo(int resId) { Logo = resId; }
 	}
 
+	/// <summary>An activity's searchable configuration (its "android.app.searchable" xml): the suggestions come from the
+	/// content provider named by searchSuggestAuthority, as content://AUTHORITY/search_suggest_query/TEXT.</summary>
 	public sealed class SearchableInfo : Java.Lang.Object
 	{
 		internal readonly ComponentName Component;
+		readonly string _SuggestAuthority;
 
-		internal SearchableInfo(ComponentName component)
+		internal SearchableInfo(ComponentName component, string suggestAuthority)
 		{
 			Component = component;
+			_SuggestAuthority = suggestAuthority;
+		}
+
+		/// <summary>Text and intent data of each suggestion for the text typed.</summary>
+		internal List<Tuple<string, string>> Suggestions(string text)
+		{
+			var rows = new List<Tuple<string, string>>();
+			ContentProvider provider = _SuggestAuthority == null || text.Length == 0 ? null : Device.Provider(_SuggestAuthority);
+			var cursor = provider == null ? null : provider.Query(Android.Net.Uri.Parse("content://" + _SuggestAuthority + "/search_suggest_query/" + System.Uri.EscapeDataString(text)), null, null, null, null) as Android.Database.MatrixCursor;
+			while (cursor != null && cursor.MoveToNext())
+				rows.Add(Tuple.Create(cursor.GetString(SearchManager.SuggestColumnText1), cursor.GetString(SearchManager.SuggestColumnIntentData)));
+			return rows;
+		}
+
+		/// <summary>The query, or a chosen suggestion's data, goes to the searchable activity as ActionSearch.</summary>
+		internal void Search(Context context, string query, string data)
+		{
+			var intent = new Intent(context, Component.Type).SetAction(Intent.ActionSearch);
+			if (data != null)
+				intent.SetData(Android.Net.Uri.Parse(data));
+			else
+				intent.PutExtra(SearchManager.Query, query);
+			intent.PutExtra(SearchManager.UserQuery, query);
+			context.StartActivity(intent);
 		}
 	}
 
 	public sealed class SearchManager : Java.Lang.Object
 	{
 		public const string Query = "query";
+		internal const string UserQuery = "user_query";
 		public const string SuggestColumnText1 = "suggest_text_1";
 		public const string SuggestColumnIntentData = "suggest_intent_data";
 
+		/// <summary>None for an activity that is not searchable.</summary>
 		public SearchableInfo GetSearchableInfo(ComponentName componentName)
 		{
-			return new SearchableInfo(componentName);
+			MetaDataAttribute searchable = componentName.Type.GetCustomAttributes(typeof(MetaDataAttribute), false).Cast<MetaDataAttribute>().FirstOrDefault(m => m.Name == "android.app.searchable");
+			if (searchable == null)
+				return null;
+			var authority = Res.Xml("xml", Res.Id("xml", searchable.Resource.Substring("@xml/".Length))).Attributes().FirstOrDefault(a => a.Name.LocalName == "searchSuggestAuthority");
+			return new SearchableInfo(componentName, authority == null ? null : authority.Value);
 		}
 	}
 

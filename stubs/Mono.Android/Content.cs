@@ -206,6 +206,18 @@ namespace Android.Content
 		}
 	}
 
+	/// <summary>Registers a content provider under its authorities, as the manifest's provider element does.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ContentProviderAttribute : Attribute
+	{
+		public ContentProviderAttribute(string[] authorities)
+		{
+			Authorities = authorities;
+		}
+
+		public string[] Authorities { get; private set; }
+	}
+
 	public abstract class ContentProvider : Java.Lang.Object
 	{
 		public abstract int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs);
@@ -352,14 +364,18 @@ namespace Android.Database
 		readonly List<Java.Lang.Object[]> _Rows = new List<Java.Lang.Object[]>();
 		int _Position = -1;
 
+		readonly string[] _Columns;
+
 		public MatrixCursor(string[] columnNames)
 		{
+			_Columns = columnNames;
 		}
 
 		public int Count { get { return _Rows.Count; } }
 		public void AddRow(Java.Lang.Object[] columnValues) { _Rows.Add(columnValues); }
 		public bool MoveToNext() { return ++_Position < _Rows.Count; }
 		public int GetInt(int column) { return int.Parse(_Rows[_Position][column].ToString()); }
+		internal string GetString(string columnName) { return _Rows[_Position][Array.IndexOf(_Columns, columnName)].ToString(); }
 		public void Close() { }
 	}
 }

@@ -124,9 +124,16 @@ namespace StandIn
 					return OnPick(rest);
 				case "search":
 					SearchView search = activity.OptionsMenu == null ? null : ((Menu)activity.OptionsMenu).Items.Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault();
-					if (search == null)
+					if (search != null)
+					{
+						search.SetQuery(rest, true);
+						return null;
+					}
+					// Else the search key: the activity asks for the search window of its own searchable configuration.
+					SearchableInfo searchable = new SearchManager().GetSearchableInfo(activity.ComponentName);
+					if (searchable == null || !activity.OnSearchRequested())
 						return "there is no search on this screen";
-					search.SetQuery(rest, true);
+					searchable.Search(activity, rest, null);
 					return null;
 				case "tap":
 				case "longtap":
@@ -336,14 +343,18 @@ namespace StandIn
 			}
 		}
 
-		/// <summary>The view of that id in the top window, else in the activity when no window is above it.</summary>
+		/// <summary>The view of that id in the top window, else in the activity (or its action bar) when no window is above it.</summary>
 		static View Find(Activity activity, IWindow window, string name)
 		{
 			int id = Id(name);
 			if (id == 0)
 				return null;
 			View root = Root(activity, window);
-			return root == null ? null : root.FindViewById(id);
+			View view = root == null ? null : root.FindViewById(id);
+			// Else one in the action bar: in an options item's action view (the search view's field).
+			if (view == null && window == null && activity.OptionsMenu != null)
+				view = ((Menu)activity.OptionsMenu).Items.Where(i => i.Visible && i.ActionView != null).Select(i => i.ActionView.FindViewById(id)).FirstOrDefault(v => v != null);
+			return view;
 		}
 
 		static View Root(Activity activity, IWindow window)

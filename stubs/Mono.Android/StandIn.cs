@@ -36,6 +36,24 @@ namespace StandIn
 		/// <summary>The activity and request code waiting for the file a person picks (ACTION_GET_CONTENT), if one waits.</summary>
 		internal static Tuple<Activity, int> Picking;
 
+		static readonly Dictionary<string, ContentProvider> Providers = new Dictionary<string, ContentProvider>();
+
+		/// <summary>The app's content provider registered under that authority, created on first use; none if no class has it.</summary>
+		internal static ContentProvider Provider(string authority)
+		{
+			ContentProvider provider;
+			if (Providers.TryGetValue(authority, out provider))
+				return provider;
+			Type type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == typeof(Device).Assembly.GetName().Name))
+				.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.GetCustomAttributes<ContentProviderAttribute>(false).Any(p => p.Authorities.Contains(authority)));
+			if (type != null)
+			{
+				provider = (ContentProvider)Activator.CreateInstance(type);
+				provider.OnCreate();
+			}
+			return Providers[authority] = provider;
+		}
+
 		internal static Activity Top
 		{
 			get { return Activities.LastOrDefault(); }
@@ -151,6 +169,7 @@ namespace StandIn
 		{
 			{ "home", Android.Resource.Id.Home },
 			{ "search_button", 16909234 },
+			{ "search_src_text", 16909236 },
 			{ "list", 16908298 }
 		};
 

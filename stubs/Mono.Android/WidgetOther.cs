@@ -1,5 +1,6 @@
 // Stands in for Mono.Android's Android.Widget pickers, seek bar, popups and search view.
 using System;
+using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -244,12 +245,15 @@ namespace Android.Widget
 		}
 	}
 
-	/// <summary>A search box with its search button; a submitted query goes to the searchable activity as ActionSearch.</summary>
+	/// <summary>A search box with its search button and query field (shown once the button is tapped); a submitted query
+	/// goes to the searchable activity as ActionSearch. The suggestions for the text typed show in a list below.</summary>
 	public class SearchView : LinearLayout
 	{
 		SearchableInfo _Searchable;
 		IOnCloseListener _OnClose;
 		bool _Iconified = true;
+		readonly QueryField _Field;
+		PopupWindow _Suggestions;
 
 		public SearchView(Context context) : base(context)
 		{
@@ -261,14 +265,15 @@ namespace Android.Widget
 					SearchClick(this, EventArgs.Empty);
 			};
 			AddView(button);
-			Query = "";
+			_Field = new QueryField(this) { Id = Res.FrameworkIds["search_src_text"], Visibility = ViewStates.Gone };
+			AddView(_Field);
 		}
 
 		public SearchView(Context context, IAttributeSet attrs) : this(context)
 		{
 		}
 
-		public string Query { get; private set; }
+		public string Query { get { return _Field.Text; } }
 
 		public bool Iconified
 		{
@@ -277,11 +282,12 @@ namespace Android.Widget
 			{
 				if (value && !_Iconified)
 				{
-					Query = "";
+					_Field.Text = "";
 					if (_OnClose != null && _OnClose.OnClose())
 						return;
 				}
 				_Iconified = value;
+				_Field.Visibility = value ? ViewStates.Gone : ViewStates.Visible;
 			}
 		}
 
@@ -290,12 +296,67 @@ namespace Android.Widget
 
 		public void SetQuery(string query, bool submit)
 		{
-			Query = query ?? "";
+			_Field.Text = query;
 			if (!submit || _Searchable == null)
 				return;
-			var intent = new Intent(Context, _Searchable.Component.Type).SetAction(Intent.ActionSearch);
-			intent.PutExtra(SearchManager.Query, Query);
-			Context.StartActivity(intent);
+			ShowSuggestions(null);
+			_Searchable.Search(Context, Query, null);
+		}
+
+		/// <summary>The suggestions for the text typed in the open search view, in a list below it; a chosen one is searched.</summary>
+		void ShowSuggestions(List<Tuple<string, string>> rows)
+		{
+			if (_Suggestions != null)
+				_Suggestions.Dismiss();
+			_Suggestions = null;
+			if (rows == null || rows.Count == 0)
+				return;
+			var list = new ListView(Context) { Id = Res.FrameworkIds["list"] };
+			list.Adapter = new Rows(rows);
+			list.ItemClick += (s, e) =>
+			{
+				ShowSuggestions(null);
+				_Searchable.Search(Context, Query, rows[e.Position].Item2);
+			};
+			_Suggestions = new PopupWindow(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent) { ContentView = list };
+			_Suggestions.ShowAtLocation(this, GravityFlags.Top, 0, 0);
+		}
+
+		class QueryField : EditText
+		{
+			readonly SearchView _Owner;
+
+			internal QueryField(SearchView owner) : base(owner.Context)
+			{
+				_Owner = owner;
+				Focusable = true;
+			}
+
+			public override string Text
+			{
+				get { return base.Text; }
+				set
+				{
+					base.Text = value;
+					if (_Owner != null && !_Owner._Iconified && _Owner._Searchable != null)
+						_Owner.ShowSuggestions(_Owner._Searchable.Suggestions(base.Text));
+				}
+			}
+		}
+
+		class Rows : Java.Lang.Object, IListAdapter
+		{
+			readonly List<Tuple<string, string>> _Rows;
+
+			internal Rows(List<Tuple<string, string>> rows)
+			{
+				_Rows = rows;
+			}
+
+			public int Count { get { return _Rows.Count; } }
+			public Java.Lang.Object GetItem(int position) { return null; }
+			public long GetItemId(int position) { return position; }
+			public View GetView(int position, View convertView, ViewGroup parent) { return new TextView(parent.Context) { Text = _Rows[position].Item1 }; }
 		}
 
 		public event EventHandler SearchClick;

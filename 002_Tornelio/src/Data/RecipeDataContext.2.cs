@@ -924,7 +924,7 @@ namespace Tornelio.Data
 				{
 					string normalized = Tornelio.Shared.Utility.NormalizeForDevice(text);
 					var results = 
-						this.Table<Recipe>().Where(r => r.DeletedLocally == false && r.NormalizedTitle.Contains(normalized)).Take(50);
+						this.Table<Recipe>().Where(r => r.DeletedLocally == false && r.NormalizedTitle.ToLower().Contains(normalized)).Take(50);
 					foreach (var r in results)
 					{
 						var sri = new SearchResultItem();

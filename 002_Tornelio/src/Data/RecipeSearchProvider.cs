@@ -10,6 +10,7 @@ using Tornelio.Shared;
 
 namespace Tornelio.Data
 {
+	[ContentProvider(new[] { "tornelio.RecipeSearchProvider" })]
 	public class RecipeSearchProvider: ContentProvider
 	{
 		#region implemented abstract members of ContentProvider
