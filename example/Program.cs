@@ -13,6 +13,8 @@ namespace Example
 		{
 			Shell.Launch(typeof(Tornelio.TornelioApplication).Assembly);
 			Shell.Run(Console.In, Console.IsInputRedirected);
+			// The process ends as Android ends an app's, whatever its workers (the ingredient analyzer runs for good) are doing.
+			Environment.Exit(0);
 		}
 	}
 }

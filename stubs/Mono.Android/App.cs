@@ -158,9 +158,13 @@ namespace Android.App
 
 		internal virtual void ContentChanged() { }
 
+		/// <summary>A view of the content, else the action bar's view of a shown options-menu item, which has the item's id.</summary>
 		public View FindViewById(int id)
 		{
-			return Content.FindViewById(id);
+			View view = Content.FindViewById(id);
+			if (view == null && OptionsMenu != null && ((Menu)OptionsMenu).Items.Any(i => i.ItemId == id && i.Visible))
+				view = new View(this) { Id = id };
+			return view;
 		}
 
 		public T FindViewById<T>(int id) where T : View

@@ -83,6 +83,8 @@ namespace Android.App
 				State = State.Destroyed;
 				Destroyed();
 				OnDetach();
+				// A removed fragment that is added again is created again, with a new view.
+				State = State.Initial;
 			}
 		}
 	}

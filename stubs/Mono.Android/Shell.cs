@@ -164,7 +164,8 @@ namespace StandIn
 						if (!hasNumber || group == null || group.GetChildAt(number) == null)
 							return name + " has no row or child " + arg;
 						var list = view as AdapterView;
-						if (command == "tap" && list != null)
+						// A row that takes clicks itself gets the tap, as on a touch screen.
+						if (command == "tap" && list != null && !group.GetChildAt(number).Clickable)
 							return list.PerformItemClick(number) ? null : "nothing happens on a tap of " + name + " " + arg;
 						view = group.GetChildAt(number);
 					}
@@ -242,7 +243,8 @@ namespace StandIn
 			int id = Id(name);
 			if (popup == null && id == Android.Resource.Id.Home)
 				return activity.OnOptionsItemSelected(new MenuItem { ItemId = id }) ? null : "nothing happens on home";
-			MenuItem item = menu == null ? null : menu.Items.FirstOrDefault(i => i.ItemId == id && i.Visible);
+			// An item the app added in code without an id goes by its title.
+			MenuItem item = menu == null ? null : menu.Items.FirstOrDefault(i => (id != 0 ? i.ItemId == id : i.Title == name) && i.Visible);
 			if (item == null)
 				return "there is no menu item " + name + " here";
 			if (popup != null)
@@ -272,7 +274,11 @@ namespace StandIn
 		/// <summary>The id named in the app's Resource.Id, else the framework's ("android:list" or "list").</summary>
 		static int Id(string name)
 		{
-			int id = name.StartsWith("android:") ? 0 : Res.Id("id", name);
+			int id;
+			// A view the app numbered in code goes by its number.
+			if (int.TryParse(name, NumberStyles.None, CultureInfo.InvariantCulture, out id))
+				return id;
+			id = name.StartsWith("android:") ? 0 : Res.Id("id", name);
 			if (id == 0)
 				Res.FrameworkIds.TryGetValue(name.Substring(name.IndexOf(':') + 1), out id);
 			return id;
@@ -288,11 +294,11 @@ namespace StandIn
 			try
 			{
 				Tuple<string, string> name = Res.Name(id);
-				return name.Item1 == "Id" ? name.Item2 : null;
+				return name.Item1 == "Id" ? name.Item2 : id.ToString(CultureInfo.InvariantCulture);
 			}
 			catch (FileNotFoundException)
 			{
-				return null;
+				return id.ToString(CultureInfo.InvariantCulture);
 			}
 		}
 
