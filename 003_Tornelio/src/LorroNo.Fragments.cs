@@ -586,6 +586,8 @@ namespace Tornelio
 
             if (MergedItem != null)
                 MergedItem.ResetCache(); 
+            // the shopping tab ignores ShoppingListItemsModified, so the list is rebuilt here
+            TornelioApplication.Instance.RunShoppingDataWorker();
         }
         private void BeforeHidePopup()
         {

@@ -139,7 +139,7 @@ namespace Tornelio
 		
 		public void ShowSortMenu()
 		{
-			var menuButton = Activity.FindViewById(Resource.Id.action_sort);
+			var menuButton = Activity.FindViewById(Resource.Id.item_home_sort);
 			
 			if(menuButton != null)
 			{

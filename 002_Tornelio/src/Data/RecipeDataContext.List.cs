@@ -417,7 +417,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var query = string.Format("SELECT a.* FROM ShoppingListAisle a, ShoppingListAisleItem ai WHERE ai.AisleId = a.Id AND ai.GroupId = {0}", grp.Id);
+				var query = string.Format("SELECT a.* FROM ShoppingListAisle a, ShoppingListAisleItem ai WHERE ai.AisleId = a.RemoteId AND ai.GroupId = {0}", grp.Id);
 				return Query<ShoppingListAisle>(query).SingleOrDefault();
 			}
 		}

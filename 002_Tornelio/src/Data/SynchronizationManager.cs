@@ -1986,7 +1986,7 @@ namespace Tornelio.Data
                                                         ing.Title = r.Title;
                                                         Db.Update(ing);
 
-                                                        var groupTags = Db.Table<ShoppingListAisleItem>().Where(a => a.AisleId == ing.Id).ToList();
+                                                        var groupTags = Db.Table<ShoppingListAisleItem>().Where(a => a.AisleId == ing.RemoteId).ToList();
                                                         foreach (var g in groupTags)
                                                         {
                                                             if (!r.Groups.Contains(g.GroupId))
