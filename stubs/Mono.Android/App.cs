@@ -158,7 +158,7 @@ namespace Android.App
 
 		internal virtual void ContentChanged() { }
 
-		/// <summary>Else the action bar's button of a shown options-menu item, which has the item's id.</summary>
+		/// <summary>A view of the content, else the action bar's view of a shown options-menu item, which has the item's id.</summary>
 		public View FindViewById(int id)
 		{
 			View view = Content.FindViewById(id);
