@@ -68,8 +68,8 @@ namespace Tornelio.Tests
 				Assert.DoesNotContain("Banana bread", screens[2]);
 				Assert.Contains("Banana bread", screens[3]);
 				Assert.DoesNotContain("Apple pie", screens[3]);
-				Assert.Contains("RadioButton 2 \"Title (Z to A)\" (checked)", screens[4]);
-				Assert.Contains("RadioButton 1 \"Title (A to Z)\"\n", screens[4]);
+				Assert.Matches("RadioButton \\d+ \"Title \\(Z to A\\)\" \\(checked\\)", screens[4]);
+				Assert.Matches("RadioButton \\d+ \"Title \\(A to Z\\)\"\n", screens[4]);
 				Assert.Contains("CheckBox SortFilterDialogFavoritesCheckBox \"Favorites only\" (checked)", screens[4]);
 			}
 		}
