@@ -36,6 +36,16 @@ namespace Tornelio.Data
 			return count;
 		}
 
+		/// <summary>
+		/// As in the first commit's sqlite-net: a begin inside a transaction joins it (the package
+		/// throws), and the first commit ends it.
+		/// </summary>
+		public new void BeginTransaction()
+		{
+			if (!IsInTransaction)
+				base.BeginTransaction();
+		}
+
 		private static int Raise(DatabaseAction action, object obj, int count)
 		{
 			if (count > 0)
