@@ -43,11 +43,11 @@ namespace Tornelio.Tests
 
 			// A first device brings the parser package, so that the ingredient analyzer's worker
 			// finishes what earlier tests queued, into that device's database.
-			var first = new Device("first");
+			var first = new SyncDevice("first");
 			first.Use();
 			Assert.Equal(RegisterResult.Success, first.Register("first" + Guid.NewGuid().ToString("N") + "@example.com", "secret1"));
 			Assert.Equal(SynchronizationResult.Success, first.Synchronize());
-			Device.WaitForAnalyzer(0);
+			SyncDevice.WaitForAnalyzer(0);
 		}
 
 		public void Dispose()
@@ -62,14 +62,14 @@ namespace Tornelio.Tests
 	}
 
 	/// <summary>One device: its database folder, its settings and the app's SynchronizationManager.</summary>
-	public sealed class Device
+	public sealed class SyncDevice
 	{
 		static readonly string Scratch = Directory.CreateDirectory(Path.Combine(TestDatabase.Folder, "scratch")).FullName;
 		readonly string _Folder;
 		readonly TestSettings _Settings = new TestSettings();
 		SynchronizationManager _Sync;
 
-		public Device(string name)
+		public SyncDevice(string name)
 		{
 			_Folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Folder, name + Guid.NewGuid().ToString("N"))).FullName;
 		}
@@ -188,7 +188,7 @@ namespace Tornelio.Tests
 		static Recipe SaveRecipe(RecipeDataContext db, string title)
 		{
 			var recipe = new Recipe { RemoteId = -1, Title = title, NormalizedTitle = title, Created = DateTime.Now, LastModified = DateTime.Now, ModifiedLocally = true };
-			Device.WaitForAnalyzer(3, () =>
+			SyncDevice.WaitForAnalyzer(3, () =>
 			{
 				db.Insert(recipe);
 				RecipeFreeTextParser.FillRecipeIngredientsFromFreeText(recipe, "[Batter]\n2 cups flour\n1 egg\n[Topping]\nmaple syrup");
@@ -200,7 +200,7 @@ namespace Tornelio.Tests
 		[Fact]
 		public void RegisteredAccountLogsInAndRefusesAWrongPassword()
 		{
-			var device = new Device("register");
+			var device = new SyncDevice("register");
 			device.Use();
 			string email = NewEmail();
 
@@ -215,7 +215,7 @@ namespace Tornelio.Tests
 		public void WhatOneDeviceMakesOrDeletesReachesTheOther()
 		{
 			string email = NewEmail();
-			var one = new Device("one");
+			var one = new SyncDevice("one");
 			var db = one.Use();
 			Assert.Equal(RegisterResult.Success, one.Register(email, "secret1"));
 			// the first sync brings the parser package, which the analyzer of new ingredients needs
@@ -236,7 +236,7 @@ namespace Tornelio.Tests
 			db.AddRecipeToShoppingList(recipe, null);
 			Assert.Equal(SynchronizationResult.Success, one.Synchronize());
 
-			var two = new Device("two");
+			var two = new SyncDevice("two");
 			db = two.Use();
 			Assert.Equal(LoginResult.Success, two.Login(email, "secret1"));
 			// A new device's first sync loses the list it fetches (a second list with the same
@@ -271,7 +271,7 @@ namespace Tornelio.Tests
 		[Fact]
 		public void ShareLinkOfASyncedRecipeServesItsPage()
 		{
-			var device = new Device("share");
+			var device = new SyncDevice("share");
 			device.Use();
 			Assert.Equal(RegisterResult.Success, device.Register(NewEmail(), "secret1"));
 			Assert.Equal(SynchronizationResult.Success, device.Synchronize());
@@ -279,7 +279,7 @@ namespace Tornelio.Tests
 			Assert.Equal(SynchronizationResult.Success, device.Synchronize());
 			recipe = RecipeDataContext.Instance.GetRecipeById(recipe.Id);
 
-			string url = Device.Wait<string>(done => { device.Sync.ShareLinkGenerationComplete += u => done(u); device.Sync.GenerateShareLinkAsync(recipe.RemoteId, true); });
+			string url = SyncDevice.Wait<string>(done => { device.Sync.ShareLinkGenerationComplete += u => done(u); device.Sync.GenerateShareLinkAsync(recipe.RemoteId, true); });
 			string page = WebUtility.HtmlDecode(new WebClient { Encoding = System.Text.Encoding.UTF8 }.DownloadString(url));
 
 			Assert.Contains("<h1>Crêpes</h1>", page);
@@ -290,7 +290,7 @@ namespace Tornelio.Tests
 		[Fact]
 		public void ParserPackageIsDownloadedAndAttached()
 		{
-			var device = new Device("parser");
+			var device = new SyncDevice("parser");
 			device.Use();
 			Assert.Equal(RegisterResult.Success, device.Register(NewEmail(), "secret1"));
 			Assert.Equal(SynchronizationResult.Success, device.Synchronize());

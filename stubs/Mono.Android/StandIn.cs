@@ -9,6 +9,7 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -32,6 +33,8 @@ namespace StandIn
 		internal static Application App;
 		internal static readonly List<Activity> Activities = new List<Activity>();
 		internal static readonly List<IWindow> Windows = new List<IWindow>();
+		/// <summary>The activity and request code waiting for the file a person picks (ACTION_GET_CONTENT), if one waits.</summary>
+		internal static Tuple<Activity, int> Picking;
 
 		internal static Activity Top
 		{
@@ -70,9 +73,12 @@ namespace StandIn
 
 		static void Start(Activity from, Intent intent, int requestCode)
 		{
+			Log("[intent] " + intent);
 			if (intent.Component == null)
 			{
-				Log("[intent] " + intent);
+				// The picker (the gallery) answers when the person picks a file: the shell's pick command.
+				if (intent.Action == Intent.ActionGetContent && from != null && requestCode >= 0)
+					Picking = Tuple.Create(from, requestCode);
 				return;
 			}
 			ActivityAttribute attribute = intent.Component.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
@@ -174,7 +180,7 @@ namespace StandIn
 		{
 			get
 			{
-				string path = Path.Combine(Folder, "AndroidManifest.xml");
+				string path = Path.Combine(Path.GetDirectoryName(App.Location), "AndroidManifest.xml");
 				return File.Exists(path) ? XDocument.Load(path).Root : null;
 			}
 		}
@@ -224,12 +230,13 @@ namespace StandIn
 			throw new FileNotFoundException("Resource ID #0x" + id.ToString("x"));
 		}
 
-		/// <summary>The root element of Resources/folder/name.xml, for the resource id given.</summary>
+		/// <summary>The root element of Resources/folder/name.xml, for the resource id given; on a large screen folder-large/ comes first.</summary>
 		internal static XElement Xml(string folder, int id)
 		{
 			string name = Name(id).Item2;
-			string dir = Path.Combine(Folder, folder);
-			string path = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
+			bool large = Resources.Device.Configuration.ScreenLayout >= ScreenLayout.SizeLarge;
+			string path = (large ? new[] { folder + "-large", folder } : new[] { folder }).Select(d => Path.Combine(Folder, d)).Where(Directory.Exists)
+				.SelectMany(d => Directory.GetFiles(d, "*.xml")).FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
 			if (path == null)
 				throw new FileNotFoundException(folder + "/" + name + ".xml is not among the app's resources");
 			return XDocument.Load(path).Root;
@@ -283,8 +290,8 @@ namespace StandIn
 			string name = Name(id).Item2;
 			string path = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(System.IO.Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
 			if (path != null && XDocument.Load(path).Root.Name.LocalName == "animation-list")
-				return new AnimationDrawable();
-			return new BitmapDrawable();
+				return new AnimationDrawable { Name = name };
+			return new BitmapDrawable { Name = name };
 		}
 	}
 }
