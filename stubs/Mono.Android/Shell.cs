@@ -284,6 +284,8 @@ namespace StandIn
 			Button button = dialog.Buttons.Values.FirstOrDefault(b => string.Equals(b.Text, label, StringComparison.OrdinalIgnoreCase));
 			if (button != null)
 			{
+				if (!button.Enabled)
+					return label + " is disabled";
 				button.PerformClick();
 				return null;
 			}
@@ -399,7 +401,7 @@ namespace StandIn
 				for (int i = 0; i < ((ViewGroup)root).ChildCount; i++)
 					Describe(((ViewGroup)root).GetChildAt(i), 0, null, s);
 			if (window is AlertDialog)
-				s.AppendLine("buttons:" + string.Concat(((AlertDialog)window).Buttons.OrderByDescending(b => b.Key).Select(b => " [" + b.Value.Text + "]")));
+				s.AppendLine("buttons:" + string.Concat(((AlertDialog)window).Buttons.OrderByDescending(b => b.Key).Select(b => " [" + b.Value.Text + "]" + (b.Value.Enabled ? "" : " (disabled)"))));
 			return s.ToString().TrimEnd();
 		}
 
@@ -430,6 +432,8 @@ namespace StandIn
 			var image = view as ImageView;
 			if (image != null && image.Drawable != null && image.Drawable.IntrinsicWidth > 0)
 				s.Append(" image " + image.Drawable.IntrinsicWidth + "x" + image.Drawable.IntrinsicHeight);
+			else if (image != null && image.Drawable != null && image.Drawable.Name != null)
+				s.Append(" image " + image.Drawable.Name);
 			if (view.Background != null && view.Background.Name != null)
 				s.Append(" [" + view.Background.Name + "]");
 			var bar = view as SeekBar;

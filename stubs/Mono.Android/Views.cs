@@ -218,9 +218,10 @@ namespace Android.Views
 			return e.Handled;
 		}
 
+		// A view with no id (0) is found by none, as on Android.
 		public virtual View FindViewById(int id)
 		{
-			return Id == id ? this : null;
+			return Id == id && id != 0 ? this : null;
 		}
 
 		public T FindViewById<T>(int id) where T : View
@@ -369,7 +370,7 @@ namespace Android.Views
 
 		public override View FindViewById(int id)
 		{
-			if (Id == id)
+			if (Id == id && id != 0)
 				return this;
 			foreach (View child in _Children)
 			{
