@@ -25,9 +25,9 @@ namespace Tornelio.Tests
 		}
 
 		/// <summary>
-		/// Starts the app, runs the commands (one a line) and returns what the shell printed.
+		/// Starts the app, on a large screen when tablet, runs the commands (one a line) and returns what the shell printed.
 		/// </summary>
-		public string Run(string commands)
+		public string Run(string commands, bool tablet = false)
 		{
 			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"")
 			{
@@ -37,6 +37,8 @@ namespace Tornelio.Tests
 				RedirectStandardError = true
 			};
 			start.EnvironmentVariables["HOME"] = Home;
+			if (tablet)
+				start.EnvironmentVariables["DEVICE_SCREEN"] = "large";
 			using (Process device = Process.Start(start))
 			{
 				device.BeginErrorReadLine();

@@ -91,6 +91,9 @@ namespace Tornelio
 			
 			_RecipeAdapter.NotifyDataSetChanged();
 			
+			if (_SortText != null)
+				UpdateTabletSortIndicator();
+			
 			UpdateFilterText();
 		}
 		
@@ -248,6 +251,7 @@ namespace Tornelio
 				HomeActivity.Instance.StartEditRecipe(-1);
 			};
 			
+			_FilterText = view.FindViewById<TextView>(Resource.Id.filterTextView);
 			var clearFilters = view.FindViewById<RelativeLayout>(Resource.Id.clear_filter_layout);
 			
 			clearFilters.Click += delegate(object sender, EventArgs e)
