@@ -12,6 +12,9 @@ namespace Tornelio.Tests
 	{
 		public string Home { get; } = Path.Combine(Path.GetTempPath(), "tornelio-device-" + Guid.NewGuid().ToString("N"));
 
+		/// <summary>The device's HTTP proxy (stubs/Server, whose certificate is trusted in HOME), if it has one.</summary>
+		public string Proxy { get; set; }
+
 		/// <summary>
 		/// A device whose user logged in before: the account is in its preferences.
 		/// </summary>
@@ -37,6 +40,10 @@ namespace Tornelio.Tests
 				RedirectStandardError = true
 			};
 			start.EnvironmentVariables["HOME"] = Home;
+			// Mono's data and certificate folders are under HOME, as on the device.
+			start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+			if (Proxy != null)
+				start.EnvironmentVariables["http_proxy"] = Proxy;
 			if (tablet)
 				start.EnvironmentVariables["DEVICE_SCREEN"] = "large";
 			using (Process device = Process.Start(start))

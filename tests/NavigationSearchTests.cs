@@ -1,10 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
 using Xunit;
 
 namespace Tornelio.Tests
 {
 	/// <summary>
-	/// J02, J03, J54-J56, J79: the drawer, back and up, search and analytics, driven through the device shell.
+	/// J02, J03, J54-J56, J75, J79: the drawer, back and up, search, sharing and analytics, driven through the device shell.
 	/// </summary>
 	public class NavigationSearchTests
 	{
@@ -92,6 +95,45 @@ namespace Tornelio.Tests
 					+ "menu home\ntap main_menu_settings\nidle\nsearch egg\nidle\nscreen");
 
 				Assert.Contains("== SearchActivity: Recipes ==\nmenu: search \"Search\"\nLinearLayout\n  ListView search_are_results_list\n    0: TextView \"Egg fried rice\"\n    1: TextView \"Pancakes\"", screen);
+			}
+		}
+
+		[Fact]
+		public void J75ShareOffersTheServersLinkWhosePageShowsTheRecipe()
+		{
+			using (var device = new Device())
+			{
+				// stubs/Server as the device's proxy, its certificate trusted in the device's HOME (as ./start does).
+				string bin = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Server", "bin"));
+				using (Process server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\"", Path.Combine(bin, "Server.exe"), Path.Combine(device.Home, "server"))) { UseShellExecute = false, RedirectStandardOutput = true }))
+				{
+					try
+					{
+						device.Proxy = server.StandardOutput.ReadLine().Substring("http_proxy=".Length);
+						var trust = new ProcessStartInfo("cert-sync", "--quiet --user \"" + server.StandardOutput.ReadLine().Substring("certificate: ".Length) + "\"") { UseShellExecute = false };
+						trust.EnvironmentVariables["HOME"] = device.Home;
+						trust.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+						using (Process p = Process.Start(trust))
+							p.WaitForExit();
+
+						string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\ntype txt_register_firstname Ann\ntype txt_register_lastname Cook\n"
+							+ "type txt_register_email ann@example.com\ntype txt_register_password secret1\ntype txt_register_confirm secret1\ntap btn_register_signup\nwait 3000\n"
+							+ NewRecipe("Pancakes", "2 cups flour\\n1 egg") + "menu home\ntap main_menu_settings\nidle\ntap settings_sync\nwait 1000\nidle\nback\nidle\n"
+							+ "tap recipelist_listview 0\nidle\nmenu item_home_share\nwait 1000\nidle");
+
+						string link = screen.Substring(screen.IndexOf("Check out my recipe for Pancakes on Tornelio!\n") + 47).Split(' ')[0];
+						Assert.Contains("[intent] android.intent.action.CHOOSER android.intent.extra.INTENT={android.intent.action.SEND android.intent.extra.TEXT=Check out my recipe for Pancakes on Tornelio!\nhttps://www.recipesync.example/share/", screen);
+						Assert.Contains("android.intent.extra.SUBJECT=Tornelio Recipe for Pancakes} android.intent.extra.TITLE=Share Using", screen);
+						// the page at that link, asked of the server as the proxy is asked
+						string page = new WebClient { Proxy = null }.DownloadString(device.Proxy + new Uri(link).AbsolutePath);
+						Assert.Contains("<h1>Pancakes</h1>", page);
+						Assert.Contains("<li>1 egg</li>", page);
+					}
+					finally
+					{
+						server.Kill();
+					}
+				}
 			}
 		}
 
