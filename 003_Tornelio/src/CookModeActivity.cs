@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Android.App;
 using Android.Content;
@@ -114,7 +115,7 @@ namespace Tornelio
 					for (var j = 0; j < _Menu.Recipes.Count; j++)
 					{
 						var recipe = _Menu.Recipes[j];
-						var menuRecipe = _Menu.MenuRecipes[j];
+						var menuRecipe = _Menu.MenuRecipes.First(mr => mr.RecipeId == recipe.Id);
 						var item = LayoutInflater.Inflate(Resource.Layout.cookmode_item, _ScrollerContainer, false) as CookModeItem;
 						item.OnClick += CookModeItem_Click;
 						item.Bind(recipe.Title, recipe, menuRecipe.Multiplier);
@@ -147,7 +148,7 @@ namespace Tornelio
 							for (var j = 0; j < schedule.Menu.Recipes.Count; j++)
 							{
 								var recipe = schedule.Menu.Recipes[j];
-								var menuRecipe = schedule.Menu.MenuRecipes[j];
+								var menuRecipe = schedule.Menu.MenuRecipes.First(mr => mr.RecipeId == recipe.Id);
 								var item = LayoutInflater.Inflate(Resource.Layout.cookmode_item, _ScrollerContainer, false) as CookModeItem;
 								item.OnClick += CookModeItem_Click;
 								item.Bind(recipe.Title, recipe, menuRecipe.Multiplier);

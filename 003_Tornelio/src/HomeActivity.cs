@@ -1265,6 +1265,7 @@ namespace Tornelio
 		public void BackToCookModeNewRecipe(int recipeId, string multiplier)
 		{
 			PepperApp.CloseCookMode();
+			PepperApp.IsInCookMode = true;
 			PepperApp.CookModeRecipeId = recipeId;
 			PepperApp.CookModeMultiplier = multiplier;
 			
@@ -1274,6 +1275,7 @@ namespace Tornelio
 		public void BackToCookModeNewMenu(int menuId)
 		{
 			PepperApp.CloseCookMode();
+			PepperApp.IsInCookMode = true;
 			PepperApp.CookModeMenuId = menuId;
 			StartCookModeActivity(menuId);
 		}
@@ -1281,6 +1283,7 @@ namespace Tornelio
 		public void BackToCookModeNewSchedule(int[] ids)
 		{
 			PepperApp.CloseCookMode();
+			PepperApp.IsInCookMode = true;
 			PepperApp.CookModeScheduleIds = ids;
 			
 			StartCookModeActivity(ids);

@@ -729,7 +729,7 @@ namespace Tornelio
                         var intent = new Intent(this.ApplicationContext, typeof(HomeActivity));
                         intent.PutExtra("elapsedTimerId", timer.Id);
 
-                        var pendingIntent = PendingIntent.GetActivity(this.ApplicationContext, 123456, intent, PendingIntentFlags.UpdateCurrent);
+                        var pendingIntent = PendingIntent.GetActivity(this.ApplicationContext, timer.Id, intent, PendingIntentFlags.UpdateCurrent);
 
                         TimerAlarms.Add(timer, pendingIntent);
 

@@ -107,6 +107,8 @@ namespace StandIn
 			Activity activity = Device.Top;
 			if (activity == null)
 				return "the app is not running";
+			if (activity.State == State.Stopped && command != "resume")
+				return "the app is in the background (resume brings it back)";
 			IWindow window = Device.Windows.LastOrDefault(w => w.Owner == activity);
 			string[] args = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 			string arg = args.Length > 1 ? args[1] : null;
@@ -122,6 +124,17 @@ namespace StandIn
 					return OnButton(window as AlertDialog, rest);
 				case "pick":
 					return OnPick(rest);
+				case "home":
+					// The Home key: the app goes to the background, its top activity paused and stopped.
+					activity.PerformPause();
+					activity.PerformStop();
+					return null;
+				case "resume":
+					// Back to the app from the recent apps: its top activity restarts.
+					if (activity.State != State.Stopped)
+						return "the app is not in the background";
+					activity.PerformResume();
+					return null;
 				case "search":
 					SearchView search = activity.OptionsMenu == null ? null : ((Menu)activity.OptionsMenu).Items.Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault();
 					if (search == null)
@@ -146,7 +159,7 @@ namespace StandIn
 						return args[0] + " is hidden";
 					return Touch(command, view, args[0], arg);
 			}
-			return "unknown command " + command + " (screen, tap, longtap, type, enter, menu, button, back, pick, search, seek, date, time, wait, idle, quit)";
+			return "unknown command " + command + " (screen, tap, longtap, type, enter, menu, button, back, home, resume, pick, search, seek, date, time, wait, idle, quit)";
 		}
 
 		static string Touch(string command, View view, string name, string arg)
