@@ -12,7 +12,7 @@ namespace Tornelio.Tests
 	{
 		static string NewRecipe(string title)
 		{
-			return "menu item_home_menu_add\nidle\ntype txtRecipeTitle " + title + "\ntype txtRecipeYield 4 servings\ntap save_button\nidle\n";
+			return Device.NewRecipe(title, "type txtRecipeYield 4 servings\n");
 		}
 
 		/// <summary>Pancakes made and opened, then Cook Now.</summary>

@@ -28,6 +28,22 @@ namespace Tornelio.Tests
 		}
 
 		/// <summary>
+		/// The commands that make a recipe in the editor: its title, then more commands, then Save.
+		/// </summary>
+		public static string NewRecipe(string title, string more = "")
+		{
+			return "idle\nmenu item_home_menu_add\nidle\ntype txtRecipeTitle " + title + "\n" + more + "tap save_button\nidle\n";
+		}
+
+		/// <summary>
+		/// The commands that make a menu from the Menus tab's add box.
+		/// </summary>
+		public static string NewMenu(string title)
+		{
+			return "type txtAdd " + title + "\nenter txtAdd\nidle\n";
+		}
+
+		/// <summary>
 		/// Starts the app, on a large screen when tablet, runs the commands (one a line) and returns what the shell printed.
 		/// </summary>
 		public string Run(string commands, bool tablet = false)

@@ -11,16 +11,6 @@ namespace Tornelio.Tests
 		const string ToMenus = "idle\nmenu home\ntap main_menu_menus\nidle\n";
 		const string ToPlanner = "idle\nmenu home\ntap main_menu_planner\nidle\n";
 
-		static string NewMenu(string title)
-		{
-			return "type txtAdd " + title + "\nenter txtAdd\nidle\n";
-		}
-
-		static string NewRecipe(string title)
-		{
-			return "menu item_home_menu_add\nidle\ntype txtRecipeTitle " + title + "\ntap save_button\nidle\n";
-		}
-
 		/// <summary>Row N of the A–Z recipe list put into row M of the Add to Menu dialog, then back to the list.</summary>
 		static string RecipeToMenu(int recipe, int menu)
 		{
@@ -39,7 +29,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + "screen\n" + NewMenu("Weeknight") + "screen");
+				string screen = device.Run(ToMenus + "screen\n" + Device.NewMenu("Weeknight") + "screen");
 
 				Assert.Contains("TextView noItems \"No menus yet.\"", screen);
 				Assert.Contains("== HomeActivity: Menus ==\nmenu: item_home_search \"Search\" item_home_sort \"Sort\"", screen);
@@ -52,7 +42,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + NewMenu("Weeknight") + NewMenu("Brunch") + "screen");
+				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + Device.NewMenu("Brunch") + "screen");
 
 				Assert.Contains("EditText txtAdd \"\" hint \"New menu\"", screen);
 				Assert.Contains("0: TextView \"Brunch\"\n          1: TextView \"Weeknight\"", screen);
@@ -64,7 +54,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(NewRecipe("Pancakes") + NewRecipe("Apple Pie") + ToMenus + NewMenu("Weeknight")
+				string screen = device.Run(Device.NewRecipe("Pancakes") + Device.NewRecipe("Apple Pie") + ToMenus + Device.NewMenu("Weeknight")
 					+ "menu home\ntap main_menu_recipes\nidle\n" + RecipeToMenu(1, 0) + RecipeToMenu(0, 0)
 					+ ToMenus + "tap listMenus 0\nidle\nscreen");
 
@@ -80,7 +70,7 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				// Times are kept to the second: the second menu is made a second later.
-				string screen = device.Run(ToMenus + NewMenu("Brunch") + "wait 1100\n" + NewMenu("Weeknight")
+				string screen = device.Run(ToMenus + Device.NewMenu("Brunch") + "wait 1100\n" + Device.NewMenu("Weeknight")
 					+ "menu item_home_sort\nscreen\nmenu mnuRecent\nidle\nscreen\nmenu item_home_sort\nmenu mnuAtoZ\nidle\nscreen");
 
 				Assert.Contains("== popup menu ==\nmenu: mnuAtoZ \"A to Z\" (checked) mnuRecent \"Most Recent\"", screen);
@@ -99,7 +89,7 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				const string Remove = "tap recipes 0\nmenu action_remove\nidle\n";
-				string screen = device.Run(NewRecipe("Apple Pie") + NewRecipe("Corn Soup") + NewRecipe("Pancakes") + ToMenus + NewMenu("Weeknight")
+				string screen = device.Run(Device.NewRecipe("Apple Pie") + Device.NewRecipe("Corn Soup") + Device.NewRecipe("Pancakes") + ToMenus + Device.NewMenu("Weeknight")
 					+ "menu home\ntap main_menu_recipes\nidle\n" + RecipeToMenu(0, 0) + RecipeToMenu(1, 0) + RecipeToMenu(2, 0)
 					+ ToMenus + "tap listMenus 0\nidle\n" + Remove + Remove
 					+ "menu home\nidle\nmenu home\ntap main_menu_recipes\nidle\n" + RecipeToMenu(0, 0)
@@ -115,7 +105,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_edit_menu\nidle\n"
+				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_edit_menu\nidle\n"
 					+ "type menuTitle Weeknight Dinners\ntype menuNotes Quick ones\ntap menuTags\nidle\ntype editTextEditTag Fast\nenter editTextEditTag\nidle\nbutton Done\nidle\n"
 					+ "button Save\nidle\nscreen\nmenu item_home_edit_menu\nidle\nscreen");
 
@@ -129,7 +119,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_delete_menu\nidle\nscreen\nbutton No\nidle\nscreen\n"
+				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_delete_menu\nidle\nscreen\nbutton No\nidle\nscreen\n"
 					+ "menu item_home_delete_menu\nidle\nbutton Yes\nidle\nscreen");
 
 				Assert.Contains("== dialog: Are You Sure? ==\nThis menu will be permanently deleted.\nbuttons: [No] [Yes]", screen);
@@ -145,7 +135,7 @@ namespace Tornelio.Tests
 			DateTime day = DateTime.Today.AddDays(DateTime.Today.Day > 20 ? -7 : 7);
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_add\nidle\nscreen\n"
+				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_add\nidle\nscreen\n"
 					+ "date datePicker " + day.ToString("yyyy-MM-dd") + "\ntap mealOption3\nbutton Add\nidle\n"
 					+ "menu home\nidle\n" + ToPlanner + "tap " + Cell(day) + "\nidle\nscreen");
 
@@ -160,7 +150,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(NewRecipe("Pancakes") + ToMenus + NewMenu("Weeknight") + "menu home\ntap main_menu_recipes\nidle\n" + RecipeToMenu(0, 0)
+				string screen = device.Run(Device.NewRecipe("Pancakes") + ToMenus + Device.NewMenu("Weeknight") + "menu home\ntap main_menu_recipes\nidle\n" + RecipeToMenu(0, 0)
 					+ ToMenus + "tap listMenus 0\nidle\nmenu item_home_add_to_shopping\nidle\nscreen");
 
 				Assert.EndsWith("== dialog: Add to Shopping List ==\nMenu added to shopping list.\nbuttons: [OK]\n> quit", screen.TrimEnd());

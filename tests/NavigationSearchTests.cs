@@ -13,7 +13,7 @@ namespace Tornelio.Tests
 	{
 		static string NewRecipe(string title, string ingredients = "")
 		{
-			return "idle\nmenu item_home_menu_add\ntype txtRecipeTitle " + title + "\ntap title_indicator 1\ntype txtIngredients " + ingredients + "\ntap save_button\nidle\n";
+			return Device.NewRecipe(title, "tap title_indicator 1\ntype txtIngredients " + ingredients + "\n");
 		}
 
 		const string Recipes = "0: RelativeLayout\n            TextView recipeListItemText \"Egg fried rice\"\n          1: RelativeLayout\n            TextView recipeListItemText \"Pancakes\"";

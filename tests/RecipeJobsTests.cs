@@ -14,9 +14,9 @@ namespace Tornelio.Tests
 		/// </summary>
 		static string NewRecipe(string title, string more = "")
 		{
-			return "idle\nmenu item_home_menu_add\ntype txtRecipeTitle " + title + "\n" + more
+			return Device.NewRecipe(title, more
 				+ "tap title_indicator 1\ntype txtIngredients [Batter]\\n2 cups flour\\n1 egg\\n[Topping]\\n1/2 cup syrup\n"
-				+ "tap title_indicator 2\ntype txtDirections [Mix]\\nStir.\\n[Cook]\\nFry.\ntap save_button\nidle\n";
+				+ "tap title_indicator 2\ntype txtDirections [Mix]\\nStir.\\n[Cook]\\nFry.\n");
 		}
 
 		/// <summary>A PNG file of that size: its header is what the device reads.</summary>

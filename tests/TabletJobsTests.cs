@@ -12,16 +12,6 @@ namespace Tornelio.Tests
 		const string ToMenus = "idle\nmenu home\ntap main_menu_menus\nidle\n";
 		const string ToPlanner = "idle\nmenu home\ntap main_menu_planner\nidle\n";
 
-		static string NewRecipe(string title, string more = "")
-		{
-			return "idle\nmenu item_home_menu_add\ntype txtRecipeTitle " + title + "\n" + more + "tap save_button\nidle\n";
-		}
-
-		static string NewMenu(string title)
-		{
-			return "type txtAdd " + title + "\nenter txtAdd\nidle\n";
-		}
-
 		/// <summary>The week's header as the planner writes it, from the day it starts.</summary>
 		static string WeekRange(DateTime start)
 		{
@@ -34,7 +24,7 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				string screen = device.Run("idle\ntap recipelist_add\nidle\ntype txtRecipeTitle Pancakes\ntap save_button\nidle\n"
-					+ NewRecipe("Apple pie", "tap chkRecipeFavorite\n") + "screen\n"
+					+ Device.NewRecipe("Apple pie", "tap chkRecipeFavorite\n") + "screen\n"
 					+ "menu item_home_sort\nbutton Title (Z to A)\nbutton Favorites only\nbutton Done\nidle\nscreen\n"
 					+ "tap clear_filter_layout\nidle\nscreen", true).Replace("\r", "");
 				string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
@@ -54,7 +44,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(NewRecipe("Pancakes") + "menu item_home_grid_view\nidle\nscreen\ntap recipelist_gridview 0\nidle\nscreen\n"
+				string screen = device.Run(Device.NewRecipe("Pancakes") + "menu item_home_grid_view\nidle\nscreen\ntap recipelist_gridview 0\nidle\nscreen\n"
 					+ "menu home\nidle\nmenu item_home_grid_view\nidle\nscreen", true).Replace("\r", "");
 				string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
 
@@ -74,7 +64,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + "screen\n" + NewMenu("Weeknight") + NewMenu("Brunch") + "screen", true).Replace("\r", "");
+				string screen = device.Run(ToMenus + "screen\n" + Device.NewMenu("Weeknight") + Device.NewMenu("Brunch") + "screen", true).Replace("\r", "");
 				string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
 
 				Assert.Contains("menu: item_home_search \"Search\" item_home_sort \"Sort\"\n", screens[1]);
@@ -89,7 +79,7 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				const string ToWeeknight = "tap recipelist_listview {0}\nidle\nmenu item_home_menu\nidle\ntap menus 1\nidle\nmenu home\nidle\n";
-				string screen = device.Run(NewRecipe("Pancakes") + NewRecipe("Apple pie") + ToMenus + NewMenu("Weeknight") + NewMenu("Brunch")
+				string screen = device.Run(Device.NewRecipe("Pancakes") + Device.NewRecipe("Apple pie") + ToMenus + Device.NewMenu("Weeknight") + Device.NewMenu("Brunch")
 					+ "menu home\ntap main_menu_recipes\nidle\n" + string.Format(ToWeeknight, 1) + string.Format(ToWeeknight, 0)
 					+ ToMenus + "tap listMenus 1\nidle\nscreen\ntap listMenus 0\nidle\nscreen", true).Replace("\r", "");
 				string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
