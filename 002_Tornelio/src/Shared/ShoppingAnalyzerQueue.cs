@@ -208,7 +208,6 @@ namespace Tornelio.Shared
 								IngredientComplete(item, analyzed);
 						}
 					}
-
 				}
 				catch { }
 				Thread.Sleep(1000);
