@@ -12,6 +12,9 @@ namespace Tornelio.Tests
 	{
 		public string Home { get; } = Path.Combine(Path.GetTempPath(), "tornelio-device-" + Guid.NewGuid().ToString("N"));
 
+		/// <summary>The server the device syncs with, as ./start joins it (stubs/Server/run-device-env); none when null.</summary>
+		public DeviceServer Server { get; set; }
+
 		/// <summary>
 		/// A device whose user logged in before: the account is in its preferences.
 		/// </summary>
@@ -29,7 +32,8 @@ namespace Tornelio.Tests
 		/// </summary>
 		public string Run(string commands, bool tablet = false)
 		{
-			var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"")
+			string exe = "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Example.exe") + "\"";
+			var start = new ProcessStartInfo(Server == null ? "mono" : "bash", Server == null ? exe : "\"" + DeviceServer.Env + "\" \"" + Server.Data + "\" \"" + Home + "\" mono " + exe)
 			{
 				UseShellExecute = false,
 				RedirectStandardInput = true,
@@ -37,6 +41,14 @@ namespace Tornelio.Tests
 				RedirectStandardError = true
 			};
 			start.EnvironmentVariables["HOME"] = Home;
+			// a server that ServerTests started for itself is not this device's
+			start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+			start.EnvironmentVariables.Remove("http_proxy");
+			if (Server != null)
+			{
+				start.EnvironmentVariables["SERVER_PROXY"] = Server.Proxy;
+				start.EnvironmentVariables["SERVER_CERT"] = Server.Certificate;
+			}
 			if (tablet)
 				start.EnvironmentVariables["DEVICE_SCREEN"] = "large";
 			using (Process device = Process.Start(start))
@@ -54,6 +66,33 @@ namespace Tornelio.Tests
 		{
 			if (Directory.Exists(Home))
 				Directory.Delete(Home, true);
+		}
+	}
+
+	/// <summary>stubs/Server started on a free loopback port with a data folder of its own, for devices; stopped at the end.</summary>
+	public sealed class DeviceServer : IDisposable
+	{
+		internal static readonly string Env = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "Server", "run-device-env"));
+		readonly Process _Process;
+
+		public DeviceServer()
+		{
+			Directory.CreateDirectory(Data);
+			_Process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\"", Path.Combine(Path.GetDirectoryName(Env), "bin", "Debug", "net48", "Server.exe"), Data)) { UseShellExecute = false, RedirectStandardOutput = true });
+			Proxy = _Process.StandardOutput.ReadLine().Substring("http_proxy=".Length);
+			Certificate = _Process.StandardOutput.ReadLine().Substring("certificate: ".Length);
+			_Process.StandardOutput.ReadToEndAsync();
+		}
+
+		public string Data { get; } = Path.Combine(Path.GetTempPath(), "tornelio-server-" + Guid.NewGuid().ToString("N"));
+		public string Proxy { get; }
+		public string Certificate { get; }
+
+		public void Dispose()
+		{
+			_Process.Kill();
+			_Process.WaitForExit(10000);
+			Directory.Delete(Data, true);
 		}
 	}
 }

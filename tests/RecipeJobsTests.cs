@@ -20,7 +20,7 @@ namespace Tornelio.Tests
 		}
 
 		/// <summary>A PNG file of that size: its header is what the device reads.</summary>
-		static string Png(string folder, int width, int height)
+		internal static string Png(string folder, int width, int height)
 		{
 			string path = Path.Combine(folder, "photo.png");
 			var png = new byte[33];

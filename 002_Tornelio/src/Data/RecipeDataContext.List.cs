@@ -68,7 +68,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var list = this.Table<ShoppingList>().OrderByDescending(l => l.CreatedUTC).Take(1).SingleOrDefault();
+				var list = this.Table<ShoppingList>().OrderByDescending(l => l.CreatedUTC).ThenByDescending(l => l.Id).Take(1).SingleOrDefault();
 				if (list == null)
 				{
 					list = new ShoppingList();
