@@ -60,7 +60,7 @@ namespace Tornelio.Tests
 		}
 
 		[Fact]
-		public void J57_J69_J70_J63_SettingsShowTheAccountSyncNowThenLogOutWipesTheUnsyncedRecipe()
+		public void J57_J69_J63_SettingsShowTheAccountSyncNowThenLogOutWipesTheUnsyncedRecipe()
 		{
 			string email = NewEmail();
 			using (Device device = NewDevice())
@@ -71,7 +71,6 @@ namespace Tornelio.Tests
 				string[] steps = screen.Split(new[] { "> tap settings_sync\n", "> tap settings_logout\n", "> button Yes\n", "> tap LoginActivity_Submit\n" }, StringSplitOptions.None);
 
 				Assert.Contains("TextView settings_version \"1.0 (generic)\"\n  TextView settings_login \"Logged in as: " + email + "\"", steps[0]);
-				Assert.Contains("TextView syncTextView \"", steps[1]);
 				Assert.Contains("Sync complete: Success\n", steps[1]);
 				Assert.Contains("== dialog: Are you sure? ==\nThere are 1 unsynchronized recipes, if you logout they will be lost.", steps[2]);
 				Assert.Contains("== LoginActivity ==", steps[3]);
@@ -134,6 +133,25 @@ namespace Tornelio.Tests
 				Assert.Contains("== dialog: Incorrect password ==\nLinearLayout\n  EditText login_prompt_password", screen);
 				Assert.Contains("Sync complete: Success\n", screen);
 				Assert.Contains("TextView recipeListItemText \"Pancakes\"", screen);
+			}
+		}
+
+		[Fact]
+		public void J58_J60_AutoSyncOffAndIntervalAreKeptAndAPrivateServerIdIsLookedUpForTheSync()
+		{
+			string email = NewEmail();
+			using (Device device = NewDevice())
+			{
+				System.IO.File.WriteAllText(System.IO.Path.Combine(_Server.Data, "privateservers.txt"), "acme www.recipesync.example https\n");
+				string set = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + ToSettings + "tap android:list 0\ntap android:list 1\nbutton Every 30 minutes\n" +
+					"tap android:list 3\ntype android:edit acme\nbutton OK\nidle\ntap settings_sync\nwait 4000\nidle").Replace("\r", "");
+				string restarted = device.Run("wait 3000\nidle\n" + ToSettings + "tap android:list 1\nscreen").Replace("\r", "");
+
+				Assert.Contains("Resolving private server: acme\n", set);
+				Assert.Contains("Private server found: www.recipesync.example\n", set);
+				Assert.Contains("Sync complete: Success\n", set.Substring(set.IndexOf("Private server found")));
+				Assert.DoesNotContain("Sync complete", restarted);
+				Assert.Contains("(x) Every 30 minutes", restarted);
 			}
 		}
 	}

@@ -171,11 +171,17 @@ namespace Android.Preferences
 		internal string Title { get { return Attributes.Text("title"); } }
 		internal ISharedPreferences Preferences { get { return PreferenceManager.GetDefaultSharedPreferences(Context); } }
 
-		/// <summary>A tap on the setting: a check box flips its value; other kinds do nothing here.</summary>
+		/// <summary>A tap on the setting: a check box flips its value; a text setting asks for its text (android:edit) in a dialog; other kinds do nothing here.</summary>
 		internal virtual void Click()
 		{
 			if (Attributes.Element.Name.LocalName.EndsWith("CheckBoxPreference"))
 				Preferences.Edit().PutBoolean(Key, !Preferences.GetBoolean(Key, Attributes["defaultValue"] == "true")).Commit();
+			else if (Attributes.Element.Name.LocalName.EndsWith("EditTextPreference"))
+			{
+				var text = new EditText(Context) { Id = Res.FrameworkIds["edit"], Text = Preferences.GetString(Key, Attributes["defaultValue"] ?? "") };
+				new AlertDialog.Builder(Context).SetTitle(Title).SetView(text).SetNegativeButton("Cancel", null)
+					.SetPositiveButton("OK", (s, e) => Preferences.Edit().PutString(Key, text.Text).Commit()).Show();
+			}
 		}
 
 		/// <summary>The preferences of a preference screen XML, in order.</summary>
@@ -221,7 +227,8 @@ namespace Android.Preferences
 
 		protected virtual void OnPrepareDialogBuilder(AlertDialog.Builder builder)
 		{
-			builder.SetSingleChoiceItems(GetEntries(), FindIndexOfValue(Value), (s, e) => SetValueIndex(e.Which));
+			// as Android's list preference, a pick closes the dialog
+			builder.SetSingleChoiceItems(GetEntries(), FindIndexOfValue(Value), (s, e) => { SetValueIndex(e.Which); ((AlertDialog)s).Dismiss(); });
 		}
 
 		protected virtual void OnDialogClosed(bool positiveResult)

@@ -151,7 +151,8 @@ namespace StandIn
 		{
 			{ "home", Android.Resource.Id.Home },
 			{ "search_button", 16909234 },
-			{ "list", 16908298 }
+			{ "list", 16908298 },
+			{ "edit", 16908291 }
 		};
 
 		static Assembly _App;

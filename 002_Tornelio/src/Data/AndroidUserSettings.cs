@@ -59,12 +59,12 @@ namespace Tornelio.Data
 		{
 			get
 			{
-				return Global.GetInt("syncFreqsValues", 15);
+				return int.Parse(Global.GetString("syncFreqsValues", "15"));
 			}
 			set
 			{
 				ISharedPreferencesEditor e = Global.Edit();
-				e.PutInt("syncFreqsValues", value);
+				e.PutString("syncFreqsValues", value.ToString());
 				e.Commit();
 			}
 		}
