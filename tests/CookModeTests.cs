@@ -219,7 +219,7 @@ namespace Tornelio.Tests
 		{
 			using (var device = LoggedInWith("<float name=\"alertVolume\" value=\"0.5\" />"))
 			{
-				string screen = device.Run("idle\nmenu home\ntap main_menu_settings\nidle\ntap android:list 1\nidle\nscreen\nbutton Ring\nbutton OK\nidle\ntap android:list 1\nidle\nscreen");
+				string screen = device.Run("idle\nmenu home\ntap main_menu_settings\nidle\ntap android:list 2\nidle\nscreen\nbutton Ring\nbutton OK\nidle\ntap android:list 2\nidle\nscreen");
 
 				Assert.Contains("== dialog: Timer sound ==\n(x) Ding\n( ) Triangle\n( ) Syncopated\n( ) Drumroll\n( ) Symbols\n( ) Ring\nbuttons: [OK] [Cancel]", screen);
 				Assert.Contains("> button Ring\n[sound] ring (looping) at volume 0.5\n> button OK\n[sound] ring stopped", screen);

@@ -170,7 +170,8 @@ namespace StandIn
 			{ "home", Android.Resource.Id.Home },
 			{ "search_button", 16909234 },
 			{ "search_src_text", 16909236 },
-			{ "list", 16908298 }
+			{ "list", 16908298 },
+			{ "edit", 16908291 }
 		};
 
 		static Assembly _App;
