@@ -60,6 +60,18 @@ namespace Tornelio.Tests
 		}
 
 		[Fact]
+		public void J68_TheAppSyncsWhenItStartsAndWhenItComesBack()
+		{
+			using (Device device = NewDevice())
+			{
+				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(NewEmail()) + "home\nwait 500\nresume\nwait 3000\nidle").Replace("\r", "");
+
+				Assert.Contains("Sync complete: Success\n", screen.Substring(0, screen.IndexOf("> home")));
+				Assert.Contains("Sync complete: Success\n", screen.Substring(screen.IndexOf("> resume")));
+			}
+		}
+
+		[Fact]
 		public void J57_J69_J63_SettingsShowTheAccountSyncNowThenLogOutWipesTheUnsyncedRecipe()
 		{
 			string email = NewEmail();
