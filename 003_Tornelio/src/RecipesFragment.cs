@@ -128,7 +128,7 @@ namespace Tornelio
 			{
 				if (pair.Value)
 				{
-					var t = RecipeDataContext.Instance.Get<Tag>(pair.Key);
+					var t = RecipeDataContext.Instance.Find<Tag>(pair.Key);
 					
 					tags.Add(t);
 				}
