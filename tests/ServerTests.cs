@@ -17,16 +17,12 @@ namespace Tornelio.Tests
 	/// </summary>
 	public sealed class ServerProcess : IDisposable
 	{
-		readonly Process _Process;
+		readonly DeviceServer _Server = new DeviceServer();
 
 		public ServerProcess()
 		{
-			string bin = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Server", "bin"));
-			string data = Path.Combine(TestDatabase.Folder, "server");
-			_Process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\"", Path.Combine(bin, "Server.exe"), data)) { UseShellExecute = false, RedirectStandardOutput = true });
-			string proxy = _Process.StandardOutput.ReadLine().Substring("http_proxy=".Length);
-			string certificate = _Process.StandardOutput.ReadLine().Substring("certificate: ".Length);
-			new Thread(() => _Process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
+			string proxy = _Server.Proxy;
+			string certificate = _Server.Certificate;
 
 			string home = Path.Combine(TestDatabase.Folder, "home");
 			var trust = new ProcessStartInfo("cert-sync", "--quiet --user \"" + certificate + "\"") { UseShellExecute = false };
@@ -56,8 +52,7 @@ namespace Tornelio.Tests
 			RecipeDataContext.SetBaseUrl(Path.Combine(TestDatabase.Folder, "scratch"));
 			RecipeDataContext.DeleteDbFile();
 			RecipeDataContext.SetBaseUrl(TestDatabase.Folder);
-			_Process.Kill();
-			_Process.WaitForExit(10000);
+			_Server.Dispose();
 		}
 	}
 
