@@ -1,4 +1,9 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tornelio.Tests
@@ -64,10 +69,12 @@ namespace Tornelio.Tests
 		{
 			using (Device device = NewDevice())
 			{
-				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(NewEmail()) + "home\nwait 500\nresume\nwait 3000\nidle").Replace("\r", "");
+				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(NewEmail()) + "home\nwait 500\nresume\nwait 3000\nidle\nscreen").Replace("\r", "");
 
 				Assert.Contains("Sync complete: Success\n", screen.Substring(0, screen.IndexOf("> home")));
 				Assert.Contains("Sync complete: Success\n", screen.Substring(screen.IndexOf("> resume")));
+				// the progress panel is gone once the sync is done
+				Assert.DoesNotContain("syncTextView", screen.Substring(screen.IndexOf("> screen")));
 			}
 		}
 
@@ -165,6 +172,57 @@ namespace Tornelio.Tests
 				Assert.DoesNotContain("Sync complete", restarted);
 				Assert.Contains("(x) Every 30 minutes", restarted);
 			}
+		}
+
+		[Fact]
+		public void J70_J73_J78_ASyncShowsItsProgressLogOutCancelsItAndItsLogIsUploaded()
+		{
+			using (Device device = NewDevice(Device.LoggedIn(NewEmail(), "secret1")))
+			using (var proxy = new HoldingProxy(_Server.Proxy))
+			{
+				device.Proxy = proxy.Proxy;
+				string screen = device.Run("wait 1000\nidle\nscreen\n" + ToSettings + "tap settings_logout\nwait 5000\nidle\nscreen").Replace("\r", "");
+				string log = Directory.GetFiles(Path.Combine(_Server.Data, "synclogs")).Select(File.ReadAllText).Single(text => text.Contains("Exception in main worker"));
+
+				Assert.Contains("TextView syncTextView \"Synchronizing...\"", screen.Substring(0, screen.IndexOf("> menu home")));
+				Assert.Contains("Sync complete: UnknownError\n", screen.Substring(screen.IndexOf("> tap settings_logout")));
+				Assert.Contains("== LoginActivity ==", screen.Substring(screen.LastIndexOf("> screen")));
+				Assert.Contains("Sync complete: UnknownError", log);
+			}
+		}
+	}
+
+	/// <summary>A proxy before a device's server that holds the device's first connection unanswered and passes the others on.</summary>
+	sealed class HoldingProxy : IDisposable
+	{
+		readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
+		TcpClient _Held;
+
+		public HoldingProxy(string serverProxy)
+		{
+			var server = new Uri(serverProxy);
+			_Listener.Start();
+			Task.Run(async () =>
+			{
+				_Held = await _Listener.AcceptTcpClientAsync();
+				while (true)
+				{
+					TcpClient device = await _Listener.AcceptTcpClientAsync(), remote = new TcpClient(server.Host, server.Port);
+					device.GetStream().CopyToAsync(remote.GetStream()).ContinueWith(copied => remote.Close());
+					remote.GetStream().CopyToAsync(device.GetStream()).ContinueWith(copied => device.Close());
+				}
+			});
+		}
+
+		public string Proxy
+		{
+			get { return "http://127.0.0.1:" + ((IPEndPoint)_Listener.LocalEndpoint).Port; }
+		}
+
+		public void Dispose()
+		{
+			_Listener.Stop();
+			_Held?.Close();
 		}
 	}
 }

@@ -15,6 +15,9 @@ namespace Tornelio.Tests
 		/// <summary>The server the device syncs with, as ./start joins it (stubs/Server/run-device-env); none when null.</summary>
 		public DeviceServer Server { get; set; }
 
+		/// <summary>The proxy the device reaches its server through, when not the server's own.</summary>
+		public string Proxy { get; set; }
+
 		/// <summary>
 		/// A device whose user logged in before: the account is in its preferences.
 		/// </summary>
@@ -62,7 +65,7 @@ namespace Tornelio.Tests
 			start.EnvironmentVariables.Remove("http_proxy");
 			if (Server != null)
 			{
-				start.EnvironmentVariables["SERVER_PROXY"] = Server.Proxy;
+				start.EnvironmentVariables["SERVER_PROXY"] = Proxy ?? Server.Proxy;
 				start.EnvironmentVariables["SERVER_CERT"] = Server.Certificate;
 			}
 			if (tablet)
