@@ -26,11 +26,11 @@ namespace Tornelio.Tests
 			return "ann" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
 		}
 
-		/// <summary>The register form filled in and sent; the screen after the server's answer.</summary>
-		static string Register(string email, string confirm = "secret1")
+		/// <summary>The register form filled in and sent; the screen once it shows the answer (by default the first sync's end).</summary>
+		static string Register(string email, string confirm = "secret1", string answer = "Sync complete")
 		{
 			return "type txt_register_firstname Ann\ntype txt_register_lastname Cook\ntype txt_register_email " + email +
-				"\ntype txt_register_password secret1\ntype txt_register_confirm " + confirm + "\ntap btn_register_signup\nwait 4000\nidle\n";
+				"\ntype txt_register_password secret1\ntype txt_register_confirm " + confirm + "\ntap btn_register_signup\nidle " + answer + "\n";
 		}
 
 		Device NewDevice(Device device = null)
@@ -47,10 +47,10 @@ namespace Tornelio.Tests
 			using (Device first = NewDevice(), second = NewDevice())
 			{
 				string registered = first.Run("idle\ntap LoginActivity_RegisterButton\nidle\ntap btn_register_signup\nidle\nscreen\n" +
-					Register(email, "secret2") + "screen\n" + Register(email) + "screen").Replace("\r", "");
-				string login = second.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + "screen\nback\nidle\n" +
+					Register(email, "secret2", "Passwords do not match") + "screen\n" + Register(email) + "screen").Replace("\r", "");
+				string login = second.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email, answer: "already registered") + "screen\nback\nidle\n" +
 					"tap LoginActivity_Submit\nidle\nscreen\ntype LoginActivity_Email " + email + "\ntype LoginActivity_Password wrong1\n" +
-					"tap LoginActivity_Submit\nwait 3000\nidle\nscreen\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nwait 4000\nidle\nscreen").Replace("\r", "");
+					"tap LoginActivity_Submit\nidle combination is not valid\nscreen\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nidle Sync complete\nscreen").Replace("\r", "");
 
 				Assert.Contains("TextView txt_register_error_msg \"First Name is required\"", registered);
 				Assert.Contains("TextView txt_register_error_msg \"Passwords do not match\"", registered);
@@ -69,7 +69,7 @@ namespace Tornelio.Tests
 		{
 			using (Device device = NewDevice())
 			{
-				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(NewEmail()) + "home\nwait 500\nresume\nwait 3000\nidle\nscreen").Replace("\r", "");
+				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(NewEmail()) + "home\nwait 500\nresume\nidle Sync complete\nscreen").Replace("\r", "");
 
 				Assert.Contains("Sync complete: Success\n", screen.Substring(0, screen.IndexOf("> home")));
 				Assert.Contains("Sync complete: Success\n", screen.Substring(screen.IndexOf("> resume")));
@@ -84,9 +84,9 @@ namespace Tornelio.Tests
 			string email = NewEmail();
 			using (Device device = NewDevice())
 			{
-				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + ToSettings + "screen\ntap settings_sync\nscreen\nwait 3000\nidle\n" +
+				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + ToSettings + "screen\ntap settings_sync\nscreen\nidle Sync complete\n" +
 					"menu item_home_menu_add\nidle\ntype txtRecipeTitle Pancakes\ntap save_button\nidle\n" + ToSettings + "tap settings_logout\nidle\nscreen\nbutton Yes\nidle\nscreen\n" +
-					"type LoginActivity_Email " + email + "\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nwait 4000\nidle\nscreen").Replace("\r", "");
+					"type LoginActivity_Email " + email + "\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nidle Sync complete\nscreen").Replace("\r", "");
 				string[] steps = screen.Split(new[] { "> tap settings_sync\n", "> tap settings_logout\n", "> button Yes\n", "> tap LoginActivity_Submit\n" }, StringSplitOptions.None);
 
 				Assert.Contains("TextView settings_version \"1.0 (generic)\"\n  TextView settings_login \"Logged in as: " + email + "\"", steps[0]);
@@ -111,17 +111,17 @@ namespace Tornelio.Tests
 					"tap recipelist_listview 0\nidle\nmenu item_home_menu\nidle\ntap menus 0\nidle\nmenu home\nidle\n" +
 					"menu home\ntap main_menu_planner\nidle\nmenu item_home_planner_text\nidle\ntype editTextBox Buy bread\nbutton Add\nidle\n" +
 					"menu home\ntap main_menu_shopping\nidle\ntype shopping_new_item 3 lemons\nenter shopping_new_item\nidle\n" +
-					ToSettings + "tap settings_sync\nwait 4000\nidle");
-				second.Run("idle\ntype LoginActivity_Email " + email + "\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nwait 4000\nidle\n");
-				string[] got = second.Run("wait 3000\nidle\nscreen\nmenu home\ntap main_menu_menus\nidle\ntap listMenus 0\nidle\nscreen\nmenu home\nidle\n" +
+					ToSettings + "tap settings_sync\nidle Sync complete");
+				second.Run("idle\ntype LoginActivity_Email " + email + "\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nidle Sync complete\n");
+				string[] got = second.Run("idle Sync complete\nscreen\nmenu home\ntap main_menu_menus\nidle\ntap listMenus 0\nidle\nscreen\nmenu home\nidle\n" +
 					"menu home\ntap main_menu_planner\nidle\nscreen\nmenu home\ntap main_menu_shopping\nidle\nscreen\n" +
 					// the second phone changes and deletes
 					"menu home\ntap main_menu_recipes\nidle\ntap recipelist_listview 1\nidle\nmenu item_home_delete\nbutton Yes\nidle\n" +
 					"tap recipelist_listview 0\nidle\nmenu item_home_edit\nidle\ntype txtRecipeTitle Crepes\ntap save_button\nidle\nmenu home\nidle\n" +
 					"menu home\ntap main_menu_menus\nidle\ntap listMenus 0\nidle\nmenu item_home_delete_menu\nidle\nbutton Yes\nidle\n" +
 					"menu home\ntap main_menu_shopping\nidle\ntap shoppingItemEdit\nmenu action_delete_shopping_item\nidle\ntype shopping_new_item 2 limes\nenter shopping_new_item\nidle\n" +
-					ToSettings + "tap settings_sync\nwait 4000\nidle").Replace("\r", "").Split(new[] { "> screen\n" }, StringSplitOptions.None);
-				string back = first.Run("wait 3000\nidle\nscreen\nmenu home\ntap main_menu_menus\nidle\nscreen\nmenu home\ntap main_menu_shopping\nidle\nscreen").Replace("\r", "");
+					ToSettings + "tap settings_sync\nidle Sync complete").Replace("\r", "").Split(new[] { "> screen\n" }, StringSplitOptions.None);
+				string back = first.Run("idle Sync complete\nscreen\nmenu home\ntap main_menu_menus\nidle\nscreen\nmenu home\ntap main_menu_shopping\nidle\nscreen").Replace("\r", "");
 
 				Assert.Contains("ImageView recipeListItemImage image 80x60\n            TextView recipeListItemText \"Pancakes\"", got[1]);
 				Assert.Contains("TextView recipeListItemText \"Soup\"", got[1]);
@@ -146,8 +146,8 @@ namespace Tornelio.Tests
 			using (Device first = NewDevice(), second = NewDevice(Device.LoggedIn(email, "old-secret")))
 			{
 				first.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + "menu item_home_menu_add\nidle\ntype txtRecipeTitle Pancakes\ntap save_button\nidle\n" +
-					ToSettings + "tap settings_sync\nwait 4000\nidle");
-				string screen = second.Run("wait 3000\nidle\nscreen\ntype login_prompt_password secret1\ntap login_prompt_ok\nwait 4000\nidle\nscreen").Replace("\r", "");
+					ToSettings + "tap settings_sync\nidle Sync complete");
+				string screen = second.Run("idle Incorrect password\nscreen\ntype login_prompt_password secret1\ntap login_prompt_ok\nidle Sync complete\nscreen").Replace("\r", "");
 
 				Assert.Contains("== dialog: Incorrect password ==\nLinearLayout\n  EditText login_prompt_password", screen);
 				Assert.Contains("Sync complete: Success\n", screen);
@@ -163,7 +163,7 @@ namespace Tornelio.Tests
 			{
 				System.IO.File.WriteAllText(System.IO.Path.Combine(_Server.Data, "privateservers.txt"), "acme www.recipesync.example https\n");
 				string set = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email) + ToSettings + "tap android:list 0\ntap android:list 1\nbutton Every 30 minutes\n" +
-					"tap android:list 3\ntype android:edit acme\nbutton OK\nidle\ntap settings_sync\nwait 4000\nidle").Replace("\r", "");
+					"tap android:list 3\ntype android:edit acme\nbutton OK\nidle\ntap settings_sync\nidle Sync complete").Replace("\r", "");
 				string restarted = device.Run("wait 3000\nidle\n" + ToSettings + "tap android:list 1\nscreen").Replace("\r", "");
 
 				Assert.Contains("Resolving private server: acme\n", set);
@@ -181,7 +181,7 @@ namespace Tornelio.Tests
 			using (var proxy = new HoldingProxy(_Server.Proxy))
 			{
 				device.Proxy = proxy.Proxy;
-				string screen = device.Run("wait 1000\nidle\nscreen\n" + ToSettings + "tap settings_logout\nwait 5000\nidle\nscreen").Replace("\r", "");
+				string screen = device.Run("idle Synchronizing...\nscreen\n" + ToSettings + "tap settings_logout\nidle Sent sync log to server\nscreen").Replace("\r", "");
 				string log = Directory.GetFiles(Path.Combine(_Server.Data, "synclogs")).Select(File.ReadAllText).Single(text => text.Contains("Exception in main worker"));
 
 				Assert.Contains("TextView syncTextView \"Synchronizing...\"", screen.Substring(0, screen.IndexOf("> menu home")));

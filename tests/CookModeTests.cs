@@ -46,9 +46,12 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run("idle\n" + NewRecipe("Pancakes") + "tap recipelist_listview 0\nidle\nmenu item_home_scale\ntap buttonDouble\nback\n"
+				string screen = device.Run("idle\nmenu home\ntap main_menu_planner\nidle\nscreen\nmenu home\ntap main_menu_recipes\nidle\n"
+					+ NewRecipe("Pancakes") + "tap recipelist_listview 0\nidle\nmenu item_home_scale\ntap buttonDouble\nback\n"
 					+ "menu item_home_cook_now\nidle\nscreen\nback\nidle\nscreen");
 
+				// an empty planner day offers no Cook Now
+				Assert.Contains("== HomeActivity: Planner ==\nmenu: item_home_search \"Search\" item_home_planner_text \"Add Note\"\n", screen);
 				Assert.Contains("[intent] CookModeActivity recipe_id=1 multiplier=2", screen);
 				Assert.Contains("== CookModeActivity ==\nRelativeLayout\n  ScrollView cmTextItemRecipeContainer\n    LinearLayout\n      TextView rd_title \"Pancakes\"", screen);
 				Assert.Contains("TextView rd_yield \"(4 servings) x 2\"", screen);

@@ -103,9 +103,9 @@ namespace Tornelio.Tests
 			using (var device = new Device { Server = server })
 			{
 				string screen = device.Run("idle\ntap LoginActivity_RegisterButton\nidle\ntype txt_register_firstname Ann\ntype txt_register_lastname Cook\n"
-					+ "type txt_register_email ann@example.com\ntype txt_register_password secret1\ntype txt_register_confirm secret1\ntap btn_register_signup\nwait 3000\n"
-					+ NewRecipe("Pancakes", "2 cups flour\\n1 egg") + "menu home\ntap main_menu_settings\nidle\ntap settings_sync\nwait 1000\nidle\nback\nidle\n"
-					+ "tap recipelist_listview 0\nidle\nmenu item_home_share\nwait 1000\nidle");
+					+ "type txt_register_email ann@example.com\ntype txt_register_password secret1\ntype txt_register_confirm secret1\ntap btn_register_signup\nidle Sync complete\n"
+					+ NewRecipe("Pancakes", "2 cups flour\\n1 egg") + "menu home\ntap main_menu_settings\nidle\ntap settings_sync\nidle Sync complete\nback\nidle\n"
+					+ "tap recipelist_listview 0\nidle\nmenu item_home_share\nidle [intent] android.intent.action.CHOOSER");
 
 				string link = screen.Substring(screen.IndexOf("Check out my recipe for Pancakes on Tornelio!\n") + 47).Split(' ')[0];
 				Assert.Contains("[intent] android.intent.action.CHOOSER android.intent.extra.INTENT={android.intent.action.SEND android.intent.extra.TEXT=Check out my recipe for Pancakes on Tornelio!\nhttps://www.recipesync.example/share/", screen);

@@ -167,11 +167,13 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				string screen = device.Run(NewRecipe("Pancakes") + "tap recipelist_listview 0\nidle\nmenu item_home_edit\nidle\ntap title_indicator 1\ntap title_indicator 2\nscreen\n"
-					+ "type txtRecipeTitle Crepes\ntype txtIngredients [Batter]\\n3 cups flour\ntap save_button\nidle\nscreen").Replace("\r", "");
+					+ "type txtRecipeTitle Crepes\ntype txtRecipeYield 4 servings\ntype txtRecipeNote Freezes well\ntype txtIngredients [Batter]\\n3 cups flour\ntap save_button\nidle\nscreen").Replace("\r", "");
 
 				Assert.Contains("EditText txtIngredients \"[Batter]\\n2 cups flour\\n1 egg\\n\\n[Topping]\\n1/2 cup syrup\\n\"", screen);
 				Assert.Contains("EditText txtDirections \"[Mix]\\nStir.\\n\\n[Cook]\\nFry.\\n\"", screen);
 				Assert.Contains("TextView rd_title \"Crepes\"", screen);
+				Assert.Contains("LinearLayout rd_metadatacontainer\n            LinearLayout rd_yieldcontainer\n              TextView rd_yield \"4 servings\"", screen);
+				Assert.Contains("LinearLayout rd_notecontainer\n            TextView rd_note \"Freezes well\"", screen);
 				Assert.Contains("TextView \"Batter\"\n              TableRow\n                TextView \"3\"\n                TextView \"cups flour\"\n          LinearLayout rd_directionscontainer", screen);
 			}
 		}

@@ -14,12 +14,12 @@ namespace Tornelio.Tests
 	{
 		/// <summary>
 		/// A recipe Cake (2 cups flour, 1 cup milk, 1 egg) is made and put on the list, then the shopping tab is opened
-		/// (the ingredient analyzer looks at new ingredients about once a second).
+		/// and shows the milk placed (the ingredient analyzer looks at new ingredients about once a second, flour first).
 		/// </summary>
 		const string CakeOnTheList = "idle\nmenu item_home_menu_add\nidle\ntype txtRecipeTitle Cake\n" +
 			"type txtIngredients 2 cups flour\\n1 cup milk\\n1 egg\ntap save_button\nidle\n" +
 			"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
-			"menu home\nmenu home\ntap main_menu_shopping\nwait 1500\nidle\n";
+			"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"1 cup milk\"\n";
 
 		/// <summary>
 		/// A logged-in phone with what a sync leaves: shoppingparser.db and the aisles (keyed by their server ids) in its data folder.
@@ -106,21 +106,24 @@ namespace Tornelio.Tests
 		}
 
 		/// <summary>
-		/// J36: a typed item shows as analysing, then joins the recipe's flour; a banana goes to the aisle of its group;
-		/// what matches nothing stays unsorted.
+		/// J36: a typed item shows as analysing, then joins the recipe's flour; bananas go to the aisle of their group and
+		/// join a recipe's bananas, neither with a unit; what matches nothing stays unsorted.
 		/// </summary>
 		[Fact]
 		public void J36_FreeTextItemIsPlaced()
 		{
 			using (var device = SyncedPhone())
 			{
-				string screen = device.Run(CakeOnTheList + "type shopping_new_item 1 cup flour\nenter shopping_new_item\nscreen\nwait 1500\nidle\n" +
-					"type shopping_new_item 3 bananas\nenter shopping_new_item\nwait 1500\nidle\n" +
-					"type shopping_new_item 1 jar pickles\nenter shopping_new_item\nwait 1500\nidle\nscreen");
+				string screen = device.Run(CakeOnTheList + "type shopping_new_item 1 cup flour\nenter shopping_new_item\nscreen\nidle shoppingItemText \"3 cups flour\"\n" +
+					"menu home\ntap main_menu_recipes\nidle\n" + Device.NewRecipe("Banana bread", "type txtIngredients 4 bananas\n") +
+					"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
+					"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"4 bananas\"\n" +
+					"type shopping_new_item 3 bananas\nenter shopping_new_item\nidle item analyzed!\n" +
+					"type shopping_new_item 1 jar pickles\nenter shopping_new_item\nidle item analyzed!\nscreen");
 
 				InOrder(screen, "shopping_item_text \"1 cup flour\"", "ImageView shopping_item_quantity", "\"UNSORTED ITEMS\"",
 					"shopping_item_text \"1 jar pickles\"", "\"UNSORTED ITEMS\"",
-					"\"Aisle 1\"", "\"3 cups flour\"", "\"Aisle 2\"", "\"3 bananas\"", "\"Dairy\"");
+					"\"Aisle 1\"", "\"3 cups flour\"", "\"Aisle 2\"", "\"7 bananas\"", "\"Dairy\"");
 			}
 		}
 
@@ -198,7 +201,7 @@ namespace Tornelio.Tests
 			using (var device = SyncedPhone())
 			{
 				string screen = device.Run(CakeOnTheList + "tap shopping_unsorted_list 0\nmenu action_move_unsorted_item\nscreen\nmenu Aisle 2\nidle\n" +
-					"type shopping_new_item 1 jar pickles\nenter shopping_new_item\nwait 1500\nidle\n" +
+					"type shopping_new_item 1 jar pickles\nenter shopping_new_item\nidle item analyzed!\n" +
 					"tap shopping_unsorted_list 0\nmenu action_delete_unsorted_item\nidle\nscreen");
 
 				InOrder(screen, "== popup menu ==", "\"Aisle 1\"", "\"Aisle 2\"", "\"Dairy\"");
@@ -235,7 +238,7 @@ namespace Tornelio.Tests
 				string screen = device.Run(CakeOnTheList + "menu home\ntap main_menu_recipes\nidle\nmenu item_home_menu_add\nidle\n" +
 					"type txtRecipeTitle Bread\ntype txtIngredients 1 cup flour\\n2 tsp salt\ntap save_button\nidle\n" +
 					"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
-					"menu home\nmenu home\ntap main_menu_shopping\nwait 1500\nidle\nscreen");
+					"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"3 cups flour\"\nscreen");
 
 				InOrder(screen.Substring(screen.LastIndexOf("> screen")), "\"1 egg\"", "\"2 tsp salt\"", "\"UNSORTED ITEMS\"",
 					"\"Aisle 1\"", "\"3 cups flour\"", "\"Dairy\"", "\"1 cup milk\"");

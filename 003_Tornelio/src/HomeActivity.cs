@@ -678,6 +678,7 @@ namespace Tornelio
 
         private void HideCookNowMenuOption(IMenu menu)
         {
+            menu.FindItem(Resource.Id.item_home_cook_now).SetVisible(false);
         }
 
 		public override bool OnOptionsItemSelected(IMenuItem item)

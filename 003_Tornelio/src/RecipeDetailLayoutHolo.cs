@@ -193,6 +193,8 @@ namespace Tornelio
 			_MetadataContainer = view.FindViewById<View>(Resource.Id.rd_metadatacontainer);
 			if (Recipe.HasMetadata || Recipe.Tags.Count > 0)
 			{
+				_MetadataContainer.Visibility = ViewStates.Visible;
+
 				_Yield = view.FindViewById<TextView>(Resource.Id.rd_yield);
 				_YieldContainer = view.FindViewById<View>(Resource.Id.rd_yieldcontainer);
 
@@ -377,6 +379,7 @@ namespace Tornelio
 				_NoteText = view.FindViewById<TextView>(Resource.Id.rd_note);
 				_NoteText.Text = Recipe.Note;
 				_NoteText.Visibility = ViewStates.Visible;
+				_NoteContainer.Visibility = ViewStates.Visible;
 			}
 			else
 			{

@@ -483,6 +483,13 @@ namespace Tornelio
                     this.RunShoppingDataWorker();
             };
 
+            // an ingredient of the list analyzed while the list is away: the list is built again with it
+            ShoppingAnalyzerQueue.IngredientComplete += (Ingredient ing, bool matched) =>
+            {
+                if (matched && !HomeActivity.Instance.InShoppingList && ShoppingData != null && ShoppingData.UnsortedItems.Any(i => i.IngredientClientId == ing.Id))
+                    this.RunShoppingDataWorker();
+            };
+
             ShoppingListMode = ShoppingListMode.ByAisle;
 
             // build default list modes

@@ -24,10 +24,14 @@ namespace StandIn
 		public static void Launch(Assembly app)
 		{
 			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+			Console.SetOut(Output);
 			var ui = new Thread(Looper.Main.Loop) { IsBackground = true, Name = "main" };
 			ui.Start();
 			Looper.Main.Post(() => Device.Launch(app));
 		}
+
+		/// <summary>Standard output, keeping what the app and the shell printed since the last command other than screen, wait or idle.</summary>
+		static readonly Printed Output = new Printed(Console.Out);
 
 		/// <summary>Runs the commands read, each on the UI thread, until quit or the end of the input; echo repeats each command.</summary>
 		public static void Run(TextReader input, bool echo)
@@ -40,11 +44,13 @@ namespace StandIn
 					continue;
 				Settle();
 				if (echo)
-					Device.Log("> " + line);
+					Output.Echo("> " + line);
 				string[] words = line.Split(new[] { ' ' }, 2);
 				string command = words[0], rest = words.Length > 1 ? words[1].Trim() : "";
 				if (command == "quit")
 					return;
+				if (command != "wait" && command != "idle" && command != "screen")
+					Output.Clear();
 				if (command == "wait")
 				{
 					int ms;
@@ -54,27 +60,30 @@ namespace StandIn
 						Device.Log("wait needs a number of milliseconds");
 					continue;
 				}
-				if (command == "idle")
-				{
-					WaitIdle();
-					continue;
-				}
-				var done = new ManualResetEventSlim();
-				Looper.Main.Post(() =>
-				{
-					try
-					{
-						string said = Do(command, rest);
-						if (said != null)
-							Device.Log(said);
-					}
-					finally
-					{
-						done.Set();
-					}
-				});
-				done.Wait();
+				string said = command == "idle" ? WaitFor(rest) : Ask(() => Do(command, rest));
+				if (said != null)
+					Device.Log(said);
 			}
+		}
+
+		/// <summary>Runs the function on the UI thread and waits for what it says.</summary>
+		static string Ask(Func<string> function)
+		{
+			string said = null;
+			var done = new ManualResetEventSlim();
+			Looper.Main.Post(() =>
+			{
+				try
+				{
+					said = function();
+				}
+				finally
+				{
+					done.Set();
+				}
+			});
+			done.Wait();
+			return said;
 		}
 
 		/// <summary>Waits, as a person would, until the UI thread has done what it was asked (10 s at most).</summary>
@@ -99,6 +108,21 @@ namespace StandIn
 				quiet = Looper.Main.Idle && now == busy ? quiet + 1 : 0;
 				busy = now;
 			}
+		}
+
+		/// <summary>idle TEXT: waits as idle does, again and again, until the screen or what was printed since the last command
+		/// shows the text (a minute at most), as a person waits for what they expect; then once more for what it brings.</summary>
+		static string WaitFor(string text)
+		{
+			DateTime end = DateTime.Now.AddMinutes(1);
+			while (text.Length > 0 && !Output.Since.Contains(text) && !Ask(() => Do("screen", "")).Contains(text))
+			{
+				if (DateTime.Now > end)
+					return text + " did not show in a minute";
+				WaitIdle();
+			}
+			WaitIdle();
+			return null;
 		}
 
 		/// <summary>Does one command on the UI thread; what it prints, or why it cannot be done.</summary>
@@ -480,6 +504,52 @@ namespace StandIn
 			bool rows = view is AdapterView;
 			for (int i = 0; group != null && i < group.ChildCount; i++)
 				Describe(group.GetChildAt(i), depth + 1, rows ? i + ": " : null, s);
+		}
+	}
+
+	/// <summary>Standard output that keeps what was written to it since it was last cleared.</summary>
+	sealed class Printed : TextWriter
+	{
+		readonly TextWriter _Out;
+		readonly StringBuilder _Since = new StringBuilder();
+
+		public Printed(TextWriter output)
+		{
+			_Out = output;
+		}
+
+		public override Encoding Encoding
+		{
+			get { return _Out.Encoding; }
+		}
+
+		public string Since
+		{
+			get { lock (_Since) return _Since.ToString(); }
+		}
+
+		public void Clear()
+		{
+			lock (_Since)
+				_Since.Clear();
+		}
+
+		/// <summary>Writes a line that is not kept: the shell's echo of a command.</summary>
+		public void Echo(string line)
+		{
+			_Out.WriteLine(line);
+		}
+
+		public override void Write(char value)
+		{
+			Write(new[] { value }, 0, 1);
+		}
+
+		public override void Write(char[] buffer, int index, int count)
+		{
+			lock (_Since)
+				_Since.Append(buffer, index, count);
+			_Out.Write(buffer, index, count);
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace Tornelio.Data
 		/// <summary>
 		/// The quantities of each measurement added up, followed by that measurement's text, as in
 		/// "3 cups flour".
+		/// Items with no measurement (-1 when typed, 0 from a recipe) are one group.
 		/// </summary>
 		public string Display
 		{
@@ -54,7 +55,7 @@ namespace Tornelio.Data
 				if (_Display == null)
 				{
 					var parts = new List<string>();
-					foreach (var measured in Items.GroupBy(i => i.ParserMeasurementId))
+					foreach (var measured in Items.GroupBy(i => Math.Max(i.ParserMeasurementId, 0)))
 					{
 						Quantity total = null;
 						foreach (var item in measured.Where(i => !string.IsNullOrEmpty(i.ScaledQuantity)))
