@@ -13,13 +13,20 @@ namespace Tornelio.Tests
 	public class ShoppingJobTests
 	{
 		/// <summary>
-		/// A recipe Cake (2 cups flour, 1 cup milk, 1 egg) is made and put on the list, then the shopping tab is opened
-		/// and shows the milk placed (the ingredient analyzer looks at new ingredients about once a second, flour first).
+		/// A recipe made with these ingredients and put on the list, then the shopping tab opened until it shows the row placed
+		/// (the ingredient analyzer looks at new ingredients about once a second).
 		/// </summary>
-		const string CakeOnTheList = "idle\nmenu item_home_menu_add\nidle\ntype txtRecipeTitle Cake\n" +
-			"type txtIngredients 2 cups flour\\n1 cup milk\\n1 egg\ntap save_button\nidle\n" +
-			"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
-			"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"1 cup milk\"\n";
+		static string OnTheList(string title, string ingredients, string placed)
+		{
+			return Device.NewRecipe(title, "type txtIngredients " + ingredients + "\n") +
+				"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
+				"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"" + placed + "\"\n";
+		}
+
+		/// <summary>
+		/// A recipe Cake (2 cups flour, 1 cup milk, 1 egg) on the list, the milk placed (the analyzer takes flour first).
+		/// </summary>
+		static readonly string CakeOnTheList = OnTheList("Cake", "2 cups flour\\n1 cup milk\\n1 egg", "1 cup milk");
 
 		/// <summary>
 		/// A logged-in phone with what a sync leaves: shoppingparser.db and the aisles (keyed by their server ids) in its data folder.
@@ -115,9 +122,7 @@ namespace Tornelio.Tests
 			using (var device = SyncedPhone())
 			{
 				string screen = device.Run(CakeOnTheList + "type shopping_new_item 1 cup flour\nenter shopping_new_item\nscreen\nidle shoppingItemText \"3 cups flour\"\n" +
-					"menu home\ntap main_menu_recipes\nidle\n" + Device.NewRecipe("Banana bread", "type txtIngredients 4 bananas\n") +
-					"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
-					"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"4 bananas\"\n" +
+					"menu home\ntap main_menu_recipes\nidle\n" + OnTheList("Banana bread", "4 bananas", "4 bananas") +
 					"type shopping_new_item 3 bananas\nenter shopping_new_item\nidle item analyzed!\n" +
 					"type shopping_new_item 1 jar pickles\nenter shopping_new_item\nidle item analyzed!\nscreen");
 
@@ -235,10 +240,8 @@ namespace Tornelio.Tests
 		{
 			using (var device = SyncedPhone())
 			{
-				string screen = device.Run(CakeOnTheList + "menu home\ntap main_menu_recipes\nidle\nmenu item_home_menu_add\nidle\n" +
-					"type txtRecipeTitle Bread\ntype txtIngredients 1 cup flour\\n2 tsp salt\ntap save_button\nidle\n" +
-					"tap recipelist_listview 0\nidle\nmenu item_home_add_to_shopping\nidle\nbutton OK\n" +
-					"menu home\nmenu home\ntap main_menu_shopping\nidle shoppingItemText \"3 cups flour\"\nscreen");
+				string screen = device.Run(CakeOnTheList + "menu home\ntap main_menu_recipes\nidle\n" +
+					OnTheList("Bread", "1 cup flour\\n2 tsp salt", "3 cups flour") + "screen");
 
 				InOrder(screen.Substring(screen.LastIndexOf("> screen")), "\"1 egg\"", "\"2 tsp salt\"", "\"UNSORTED ITEMS\"",
 					"\"Aisle 1\"", "\"3 cups flour\"", "\"Dairy\"", "\"1 cup milk\"");
