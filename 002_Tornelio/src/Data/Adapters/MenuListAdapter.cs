@@ -91,6 +91,9 @@ namespace Tornelio.Data.Adapters
 
 				Utility.Log("Loading {0} menus starting at {1}", menus.Length, this._MenuCache.Count);
 				this._MenuCache.AddRange(menus);
+
+				if(menus.Length == 0)
+					return 0;
 			}
 
 			return this._MenuCache[position].Id;

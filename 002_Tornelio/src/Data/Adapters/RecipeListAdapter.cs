@@ -156,6 +156,9 @@ namespace Tornelio.Data.Adapters
 
 				Utility.Log("Loading {0} recipes starting at {1}", recipes.Length, this._RecipeCache.Count);
 				this._RecipeCache.AddRange(recipes);
+
+				if(recipes.Length == 0)
+					break;
 			}
 
 			if(this._RecipeCache.Count > position)
