@@ -44,9 +44,8 @@ namespace Tornelio.Data.Adapters
 
 		void MenusModified (List<DatabaseModification<Menu>> modifications)
 		{
-			this.Reset();
-			
 			Utility.RunOnUIThread(_Context, delegate {
+				this.Reset();
 				NotifyDataSetChanged();
             });
 		}
