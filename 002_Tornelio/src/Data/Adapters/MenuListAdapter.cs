@@ -79,7 +79,7 @@ namespace Tornelio.Data.Adapters
 			if(this._MenuCount <= 0)
 				return 0;
 
-			if(this._MenuCache.Count == 0 || this._MenuCache.Count <= position)
+			while(this._MenuCache.Count == 0 || this._MenuCache.Count <= position)
 			{
 				//Load incrementally
 				Menu[] menus = null;
@@ -119,6 +119,9 @@ namespace Tornelio.Data.Adapters
 
 				Utility.Log("Loading {0} menus starting at {1}", menus.Length, this._MenuCache.Count);
 				this._MenuCache.AddRange(menus);
+
+				if(menus.Length == 0)
+					return null;
 			}
 			
 			Menu r = this._MenuCache[position];
