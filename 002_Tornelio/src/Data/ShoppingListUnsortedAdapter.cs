@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading;
 
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -65,10 +64,10 @@ namespace Tornelio.Data
 				imgAct.Visibility = ViewStates.Visible;
 				imgAct.SetBackgroundResource(_ActivityIndicatorId);
 				var anim = imgAct.Background as AnimationDrawable;
-				new Thread(new ThreadStart(() =>
+				imgAct.Post(() =>
 				{
 					anim.Start();
-				})).Start();
+				});
 			}
 			else
 			{
