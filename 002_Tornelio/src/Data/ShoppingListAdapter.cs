@@ -448,6 +448,11 @@ namespace Tornelio.Data
 						var items = ItemsByRecipeId[item.RecipeClientId];
 						if (items.Contains(item))
 							items.Remove(item);
+						if (items.Count == 0)
+						{
+							ItemsByRecipeId.Remove(item.RecipeClientId);
+							RecipeIds.Remove(item.RecipeClientId);
+						}
 					}
 				}
 				merged.Delete();
