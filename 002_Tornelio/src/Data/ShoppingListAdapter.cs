@@ -179,7 +179,10 @@ namespace Tornelio.Data
 				if (recipe != null)
 					tv.Text = recipe.Title;
 				else
+				{
+					tv.Text = string.Empty;
 					Utility.Log("no recipe for id: " + RecipeIds[groupPosition]);
+				}
 			}
 			return v;
 		}
