@@ -1697,6 +1697,7 @@ namespace Tornelio.Data
                                         }
                                     } catch(Exception ex) {
                                         AppendToSyncLog("Error in update recipes", ex);
+                                        break;
                                     }
                                 }
                             } else {
@@ -1816,6 +1817,7 @@ namespace Tornelio.Data
                                             this.Worker.ReportProgress(this.CalcPercentage(progress, hasUpdateResult.MenuCount), SynchronizationState.Updating);
                                     } catch(Exception ex) {
                                         this.AppendToSyncLog("Error in update menus", ex);
+                                        break;
                                     }
                                 }
 
@@ -1879,6 +1881,7 @@ namespace Tornelio.Data
                                             this.Worker.ReportProgress(this.CalcPercentage(progress, hasUpdateResult.ScheduleCount), SynchronizationState.Updating);
                                     } catch(Exception ex) {
                                         this.AppendToSyncLog("Error in update schedule", ex);
+                                        break;
                                     }
                                 }
 
