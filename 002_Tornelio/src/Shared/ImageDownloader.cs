@@ -158,6 +158,8 @@ namespace Tornelio.Shared
 					lock (_QueuedLock) {
 						if (_QueuedImages.Count > 0) {
 							queueItem = _QueuedImages.Dequeue ();
+						} else {
+							_QueuedThread = null;
 						}
 					}
 
@@ -273,8 +275,9 @@ namespace Tornelio.Shared
 				if (!string.IsNullOrEmpty (oldImagePath)) {
 					RemoveCachedThumbnail (oldImagePath);					
 				}
-			} catch (Exception){
-				
+			} catch (Exception ex){
+				Utility.Log (ex.Message);
+				Utility.Log (ex.StackTrace);
 			}
 		}
 
@@ -456,14 +459,17 @@ namespace Tornelio.Shared
 							files.Add (queueItem.LocalPath);
 						}
 					} else {
-						// A cache miss downloads straight into the final path after making sure
-						// its folder exists.
+						// A cache miss downloads into a file of its own after making sure its
+						// folder exists, and moves it to the final path once whole, so that a
+						// request for the same URL meanwhile never takes a partly written file.
 						string directory = Path.GetDirectoryName (queueItem.LocalPath);
 						if (!Directory.Exists (directory)) {
 							Directory.CreateDirectory (directory);
 						}
-						var webClient = new WebClient ();
-						webClient.DownloadFile (queueItem.Url, queueItem.LocalPath);
+						string partPath = queueItem.LocalPath + "." + Guid.NewGuid ().ToString ("N");
+						using (var webClient = new WebClient ()) {
+							webClient.DownloadFile (queueItem.Url, partPath);
+						}
 
 						lock (_Lock) {
 							// Evicts from the front until one slot is free. For example, with 500
@@ -475,10 +481,14 @@ namespace Tornelio.Shared
 									files.RemoveAt (0);
 								}
 							}
-							files.Add (queueItem.LocalPath);
+							// A request for the same URL that finished first keeps its file.
+							if (File.Exists (queueItem.LocalPath)) {
+								File.Delete (partPath);
+							} else {
+								File.Move (partPath, queueItem.LocalPath);
+								files.Add (queueItem.LocalPath);
+							}
 						}
-
-						webClient.Dispose ();
 					}
 
 					// Recipe id is checked first. An exception thrown by the callback itself also
@@ -510,13 +520,15 @@ namespace Tornelio.Shared
 		/// </summary>
 		public static void RemoveAll ()
 		{
-			if (Directory.Exists (BasePath)) {
-				Directory.Delete(BasePath, true);
-			}
+			lock (_Lock) {
+				if (Directory.Exists (BasePath)) {
+					Directory.Delete(BasePath, true);
+				}
 
-			_Files.Clear ();
-			_MarketStoreFiles.Clear ();
-			_MarketPurchaseFiles.Clear ();
+				_Files.Clear ();
+				_MarketStoreFiles.Clear ();
+				_MarketPurchaseFiles.Clear ();
+			}
 		}
 	}
 }
