@@ -37,22 +37,23 @@ namespace Tornelio.Api
 					}
 				}
 	
-				HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
-	
-				if(resp.StatusCode == HttpStatusCode.OK)
+				using(HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
 				{
-					try
+					if(resp.StatusCode == HttpStatusCode.OK)
 					{
-						return serializer.Deserialize<T>(resp.GetResponseStream());
+						try
+						{
+							return serializer.Deserialize<T>(resp.GetResponseStream());
+						}
+						catch
+						{
+							throw new ApiFormatException();
+						}
 					}
-					catch
+					else
 					{
 						throw new ApiFormatException();
 					}
-				}
-				else
-				{
-					throw new ApiFormatException();
 				}
 			}
 			catch(WebException webex)
@@ -86,6 +87,11 @@ namespace Tornelio.Api
 				catch
 				{
 					throw new ApiFormatException(webex);
+				}
+				finally
+				{
+					if(webex.Response != null)
+						webex.Response.Close();
 				}
 			}
 			catch(Exception e)

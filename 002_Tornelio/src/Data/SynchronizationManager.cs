@@ -31,6 +31,7 @@ namespace Tornelio.Data
 
         private SynchronizationDataType _DataType;
         private object _DataTypeLock = new object();
+        private object _SyncLogLock = new object();
 
         public event SynchronizationStartedHandler SynchronizationStarted;
         public event SynchronizationCompleteHandler SynchronizationComplete;
@@ -542,9 +543,13 @@ namespace Tornelio.Data
                                 {
                                     try
                                     {
-                                        var logString = this.SyncLogBuilder.ToString();
-                                        this.SyncLogBuilder = null;
-                                        this.HasErrorDuringSync = false;
+                                        string logString;
+                                        lock (_SyncLogLock)
+                                        {
+                                            logString = this.SyncLogBuilder.ToString();
+                                            this.SyncLogBuilder = null;
+                                            this.HasErrorDuringSync = false;
+                                        }
 
                                         var reportSyncResponse = DiagnosticApi.ReportSync(this.UserToken);
                                         if(reportSyncResponse.ShouldReport)
@@ -1811,7 +1816,10 @@ namespace Tornelio.Data
                                         }
                                         Db.CommitModificationBatch();
 
-                                        UserSettings.Settings.MenuSynchronizationToken = serviceResult.SynchronizationToken;
+                                        if (!Worker.CancellationPending)
+                                        {
+                                            UserSettings.Settings.MenuSynchronizationToken = serviceResult.SynchronizationToken;
+                                        }
 
                                         if (reportProgress)
                                             this.Worker.ReportProgress(this.CalcPercentage(progress, hasUpdateResult.MenuCount), SynchronizationState.Updating);
@@ -2257,14 +2265,17 @@ namespace Tornelio.Data
 
         public void AppendToSyncLog(string msg)
         {
-            if (SyncLogBuilder == null)
+            lock (_SyncLogLock)
             {
-                HasErrorDuringSync = false;
-                SyncSessionId = Guid.NewGuid().ToString("D");
-                SyncLogBuilder = new StringBuilder();
-            }
+                if (SyncLogBuilder == null)
+                {
+                    HasErrorDuringSync = false;
+                    SyncSessionId = Guid.NewGuid().ToString("D");
+                    SyncLogBuilder = new StringBuilder();
+                }
 
-            SyncLogBuilder.AppendLine(msg);
+                SyncLogBuilder.AppendLine(msg);
+            }
             Console.WriteLine(msg);
         }
 
@@ -2275,8 +2286,8 @@ namespace Tornelio.Data
 
         public void AppendToSyncLog(string msg, Exception ex)
         {
-            HasErrorDuringSync = true;
             this.AppendToSyncLog("{0}{1}{2}{1}{3}", msg, Environment.NewLine, ex.Message, ex.StackTrace);
+            HasErrorDuringSync = true;
             if (ex.InnerException != null)
             {
                 this.AppendToSyncLog("---INNER EXCEPTION---");
@@ -2743,6 +2754,8 @@ namespace Tornelio.Data
             for (var i = 0; i < result.Recipes.Length; i++)
             {
                 var r = this.Db.GetRecipeByRemoteId((int)result.Recipes[i]);
+                if (r == null)
+                    continue;
                 var mr = this.Db.GetMenuRecipeByRecipeId(m.Id, r.Id);
 
                 if (mr == null)
