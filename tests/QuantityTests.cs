@@ -1,3 +1,4 @@
+using System.Globalization;
 using Tornelio.Shared;
 using Xunit;
 
@@ -10,6 +11,7 @@ namespace Tornelio.Tests
 		[InlineData("1-2 eggs", "1 to 2", 3)]
 		[InlineData("1,5 l milk", "1,5", 3)]
 		[InlineData("3/4 tsp salt", "3/4", 3)]
+		[InlineData("1/2 to 1.5 cups milk", "0.5 to 1.5", 10)]
 		public void ParseReadsTheLeadingAmount(string text, string expected, int length)
 		{
 			int matched;
@@ -34,6 +36,12 @@ namespace Tornelio.Tests
 
 			Assert.True(sum.IsDecimal);
 			Assert.Equal(1.75, (double)sum);
+			Assert.Equal("3", ((Quantity)3.0).ToString());
+
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try { Assert.Equal(1.25, (double)Quantity.Parse("1.25")); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 	}
 }

@@ -600,7 +600,7 @@ namespace Tornelio.Shared
             int len = (dec.ToString()).Replace(".", "").Length;
             int decDenom = 0;
 
-            if (len == 0)
+            if (dec == 0)
                 return new Quantity { Whole = w };
 
             if (len == 1)
@@ -692,7 +692,7 @@ namespace Tornelio.Shared
                         var decimalMatch = Regex.Match(val, QuantityRegexDecimal);
 
                         newQuantity.IsDecimal = true;
-                        newQuantity.WholeDecimal = Double.Parse(decimalMatch.Groups[1].Value);
+                        newQuantity.WholeDecimal = Double.Parse(decimalMatch.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -766,12 +766,12 @@ namespace Tornelio.Shared
                         var decimalMatch = Regex.Match(val, QuantityRegexDecimal);
 
                         newQuantity.IsDecimal = true;
-                        newQuantity.WholeDecimal2 = Double.Parse(decimalMatch.Groups[1].Value);
+                        newQuantity.WholeDecimal2 = Double.Parse(decimalMatch.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 
                         // A decimal upper end makes the whole amount decimal, so a lower end
-                        // already held as a whole number is turned into WholeDecimal and its
-                        // fraction fields cleared: "1 to 1.5" gives 1 and 1.5.
-                        if (newQuantity.Whole != null)
+                        // not already decimal is turned into WholeDecimal and its fraction fields
+                        // cleared: "1 to 1.5" gives 1 and 1.5, "1/2 to 1.5" 0.5 and 1.5.
+                        if (newQuantity.WholeDecimal == null)
                         {
                             newQuantity.WholeDecimal = AsDouble(newQuantity.Whole,
                                                                 newQuantity.Numerator,
