@@ -41,6 +41,12 @@ namespace Tornelio.Tests
 			Assert.Equal(new[] { "Mix the batter.", "Fry until golden." }, read.DirectionGroups.Single().Directions.Select(d => d.Text));
 			Assert.Equal(new[] { "Breakfast", "Quick" }, read.Tags.Select(t => t.Tag.Text).OrderBy(t => t));
 			Assert.Equal("[Batter]\n2 cups flour\n1 1/2 cups milk\n\n[Topping]\nmaple syrup", RecipeFreeTextParser.GenerateFreeTextFromIngredients(read).Replace("\r", "").Trim());
+
+			RecipeFreeTextParser.FillRecipeIngredientsFromFreeText(recipe, "3 cups flour");
+			RecipeFreeTextParser.FillRecipeDirectionsFromFreeText(recipe, "[Mix]\nStir.");
+			RecipeFreeTextParser.FillRecipeDirectionsFromFreeText(recipe, "Fry.");
+			Assert.Equal("3 cups flour", RecipeFreeTextParser.GenerateFreeTextFromIngredients(recipe).Trim());
+			Assert.Equal("Fry.", RecipeFreeTextParser.GenerateFreeTextFromDirections(recipe).Trim());
 		}
 
 		[Fact]

@@ -94,6 +94,7 @@ namespace Tornelio.Shared
 								}
 								curGroup.RecipeId = rec.Id;
 								curGroup.DisplayOrder = curGroupDisplayOrder;
+								curGroup.Title = null;
 								RecipeDataContext.Instance.Update(curGroup);
 								curIngDisplayOrder = 0;
 								++curGroupDisplayOrder;
@@ -236,6 +237,7 @@ namespace Tornelio.Shared
 								}
 								curGroup.RecipeId = rec.Id;
 								curGroup.DisplayOrder = curGroupDisplayOrder;
+								curGroup.Title = null;
 								RecipeDataContext.Instance.Update(curGroup);
 								curDirDisplayOrder = 0;
 								++curGroupDisplayOrder;
