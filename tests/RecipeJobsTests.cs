@@ -99,11 +99,19 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
+				Directory.CreateDirectory(Path.Combine(device.Home, ".config"));
+				using (var parser = new SQLite.SQLiteConnection(Path.Combine(device.Home, ".config", "shoppingparser.db"), false))
+				{
+					parser.CreateTable<Tornelio.Data.ParserYield>();
+					parser.Insert(new Tornelio.Data.ParserYield { Expression = @"(\d+)\s*(?:-|to)\s*(\d+)", ScaleGroups = "1,2" });
+				}
 				string screen = device.Run(NewRecipe("Pancakes", "type txtRecipeYield 4 servings\n")
-					+ "tap recipelist_listview 0\nidle\nmenu item_home_scale\ntap buttonQuad\nseek scalerSeekBar 67\nscreen\nback\nscreen").Replace("\r", "");
+					+ "tap recipelist_listview 0\nidle\nmenu item_home_scale\ntap buttonQuad\nseek scalerSeekBar 67\nscreen\nback\nscreen\n"
+					+ "menu item_home_edit\nidle\ntype txtRecipeYield 4 to 6 servings\ntap save_button\nidle\nscreen").Replace("\r", "");
 
 				Assert.Contains("SeekBar scalerSeekBar 67/100", screen);
 				Assert.Contains("TextView rd_yield \"(4 servings) x 2\"", screen);
+				Assert.Contains("TextView rd_yield \"8 to 12 servings\"", screen);
 				Assert.Contains("TextView \"4\"\n                TextView \"cups flour\"", screen);
 				Assert.Contains("TextView \"1\"\n                TextView \"cup syrup\"", screen);
 			}

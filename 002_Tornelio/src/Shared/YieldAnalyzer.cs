@@ -47,7 +47,8 @@ namespace Tornelio.Shared
 									string suffix = result.Substring(group.Index + group.Length + deltaLen).Trim();
 									string newValue = string.Format("{0}{1}{2}", prefix.Length == 0 ? "" : " ", scalePrefix.ToString(), suffix.Length == 0 ? "" : " ");
 									result = prefix + newValue + suffix;
-									deltaLen += newValue.Length - group.Value.Length;
+									// later groups keep their distance from the end, whatever whitespace was trimmed
+									deltaLen = result.Length - yield.TrimEnd().Length;
 								}
 							}
 						}
