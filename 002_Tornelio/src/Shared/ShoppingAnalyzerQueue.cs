@@ -37,13 +37,16 @@ namespace Tornelio.Shared
 		/// </summary>
 		private static void InitWorker()
 		{
-			if (!Initialized)
+			lock (_InitializedLock)
 			{
-				Initialized = true;
-				_AnalyzingWorker = new BackgroundWorker();
-				_AnalyzingWorker.WorkerSupportsCancellation = true;
-				_AnalyzingWorker.DoWork += Handle_AnalyzingWorkerDoWork;
-				_AnalyzingWorker.RunWorkerAsync();
+				if (!Initialized)
+				{
+					Initialized = true;
+					_AnalyzingWorker = new BackgroundWorker();
+					_AnalyzingWorker.WorkerSupportsCancellation = true;
+					_AnalyzingWorker.DoWork += Handle_AnalyzingWorkerDoWork;
+					_AnalyzingWorker.RunWorkerAsync();
+				}
 			}
 		}
 
@@ -141,12 +144,14 @@ namespace Tornelio.Shared
 		#region Background thread implementation
 		private static void Handle_AnalyzingWorkerDoWork(object sender, DoWorkEventArgs e)
 		{
-			while (!_AnalyzingWorker.CancellationPending)
+			// this loop's own worker: after a Stop, a new item starts a new one in _AnalyzingWorker
+			var worker = (BackgroundWorker)sender;
+			while (!worker.CancellationPending)
 			{
 				try
 				{
 					// pull from the TOP of the queue, analyze it, then move on
-					while (!_AnalyzingWorker.CancellationPending)
+					while (!worker.CancellationPending)
 					{
 						// get next item
 						ShoppingListItem item = null;
@@ -182,7 +187,7 @@ namespace Tornelio.Shared
 						}
 					}
 					// read for all shopping items... do ingredients
-					while (!_AnalyzingWorker.CancellationPending)
+					while (!worker.CancellationPending)
 					{
 						// get next item
 						Ingredient item = null;
