@@ -214,6 +214,8 @@ namespace Tornelio
 							{
 								Utility.Log("Error saving recipe: " + ex.Message);
 								Utility.Log(ex.StackTrace);
+								Utility.RunOnUIThread(this, () => _SaveProgress.Dismiss());
+								return;
 							}
 
 							Utility.Log("Saved to DB");
