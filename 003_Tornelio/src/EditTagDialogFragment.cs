@@ -162,8 +162,8 @@ namespace Tornelio
 				// add the tag in the text field
 				var tag = AddTagInBox ();
 				// The typed tag is null when the box was empty. Otherwise it goes after the
-				// checked ones, and AddTagInBox has already placed it on the list.
-				if (tag != null) {
+				// checked ones, unless it is one of them; AddTagInBox has already placed it on the list.
+				if (tag != null && !tagList.Any (t => t.Id == tag.Id)) {
 					tagList.Add (tag);
 				}
 
