@@ -46,6 +46,7 @@ namespace Tornelio
 		ListView _List;
 		EditTagAdapter _Adapter;
 		List<Tag> SelectedTags;
+		DatabaseModificationEventHandler<Tag> _TagsModified;
 
 		public static EditTagDialogFragment NewInstance(int[] intArr)
 		{
@@ -172,7 +173,7 @@ namespace Tornelio
 			});
 
 			// hook the event for modification of the tags table
-			RecipeDataContext.TagsModified += (List<DatabaseModification<Tag>> modifications) => {
+			_TagsModified = (List<DatabaseModification<Tag>> modifications) => {
 			
 				// remove any removed tags
 				foreach (DatabaseModification<Tag> modtag in modifications)
@@ -197,7 +198,14 @@ namespace Tornelio
 					});
 				}
 			};
+			RecipeDataContext.TagsModified += _TagsModified;
 			return builder.Create ();
+		}
+
+		public override void OnDetach ()
+		{
+			RecipeDataContext.TagsModified -= _TagsModified;
+			base.OnDetach ();
 		}
 
 		public override void OnSaveInstanceState (Bundle outState)
