@@ -276,12 +276,11 @@ namespace Tornelio
             catch
             { }
 
-            //if no exif data exists...check MediaStore for orientation...
+            //if no exif data exists...check MediaStore for the selected image's orientation...
             int result = 0;
 
-            Android.Database.ICursor mediaCursor = base.Activity.ContentResolver.Query(MediaStore.Images.Media.ExternalContentUri,
-                new string[] { MediaStore.Images.Media.InterfaceConsts.Orientation, MediaStore.Images.Media.InterfaceConsts.DateAdded }, null, null,
-                MediaStore.Images.Media.InterfaceConsts.DateAdded + " desc");
+            Android.Database.ICursor mediaCursor = base.Activity.ContentResolver.Query(selectedImage,
+                new string[] { MediaStore.Images.Media.InterfaceConsts.Orientation }, null, null, null);
 
             if (mediaCursor != null && mediaCursor.Count != 0)
             {
