@@ -177,7 +177,9 @@ namespace Tornelio
             o.InJustDecodeBounds = false;
             o.InPurgeable = true;
             o.InInputShareable = true;
-            Bitmap tmp = BitmapFactory.DecodeStream(base.Activity.ContentResolver.OpenInputStream(selectedImage), null, o);
+            inputStream = base.Activity.ContentResolver.OpenInputStream(selectedImage);
+            Bitmap tmp = BitmapFactory.DecodeStream(inputStream, null, o);
+            inputStream.Close();
             if (rotation == 0)
                 NewLocalImageBitmap = tmp;
             else
@@ -196,7 +198,9 @@ namespace Tornelio
             o.InJustDecodeBounds = false;
             o.InPurgeable = true;
             o.InInputShareable = true;
-            Bitmap tmp2 = BitmapFactory.DecodeStream(base.Activity.ContentResolver.OpenInputStream(selectedImage), null, o);
+            inputStream = base.Activity.ContentResolver.OpenInputStream(selectedImage);
+            Bitmap tmp2 = BitmapFactory.DecodeStream(inputStream, null, o);
+            inputStream.Close();
             if (rotation == 0)
                 NewLocalThumbnailBitmap = tmp2;
             else
@@ -213,7 +217,9 @@ namespace Tornelio
                 tmp2.Recycle();
             }
             //return thumb as main display image
-            Bitmap b = BitmapFactory.DecodeStream(base.Activity.ContentResolver.OpenInputStream(selectedImage), null, o);
+            inputStream = base.Activity.ContentResolver.OpenInputStream(selectedImage);
+            Bitmap b = BitmapFactory.DecodeStream(inputStream, null, o);
+            inputStream.Close();
             if (rotation == 0)
                 return b;
             else
