@@ -67,7 +67,7 @@ namespace Tornelio.Calendar
 
 		private void MoveToDate(DateTime date)
 		{
-			bool monthChanged = SelectedDate.Month != date.Month;
+			bool monthChanged = SelectedDate.Month != date.Month || SelectedDate.Year != date.Year;
 			_SelectedDate = date.Date;
 			if (monthChanged && MonthChanged != null)
 			{
