@@ -389,7 +389,9 @@ namespace Tornelio
 			if (!_IsInCookModeActivity)
 			{			
 				_RootLayout = view.FindViewById<LinearLayout>(Resource.Id.rd_root);
-				_DefaultPaddingBottom = _RootLayout.PaddingBottom;
+				// the view keeps its padding from before the cook mode's, for a later bind on it
+				if (_RootLayout.Tag == null) { _RootLayout.Tag = _RootLayout.PaddingBottom; }
+				_DefaultPaddingBottom = (int)_RootLayout.Tag;
 				AdjustBottomPadding();
 			}
 		}
