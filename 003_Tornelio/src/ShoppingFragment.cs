@@ -136,6 +136,14 @@ namespace Tornelio
 			
 			base.OnPause();
 		}
+
+		public override void OnDetach()
+		{
+			if (ShoppingFragment.Instance == this) {
+				ShoppingFragment.Instance = null;
+			}
+			base.OnDetach();
+		}
 		
 		public void ShowSortMenu()
 		{
