@@ -174,18 +174,18 @@ namespace Tornelio.Timers
 
 		public void DismissTimer(CookingTimer timer)
 		{
-			if (_Timers.ContainsKey(timer.Title) && _Timers[timer.Title].Contains(timer))
-			{
-				_Timers[timer.Title].Remove(timer);
-
-				if (_Timers[timer.Title].Count == 0)
-				{
-					_Timers.Remove(timer.Title);
-				}		
-			}
-			
 			lock (_TimerLock)
 			{
+				if (_Timers.ContainsKey(timer.Title) && _Timers[timer.Title].Contains(timer))
+				{
+					_Timers[timer.Title].Remove(timer);
+
+					if (_Timers[timer.Title].Count == 0)
+					{
+						_Timers.Remove(timer.Title);
+					}		
+				}
+			
 				_TimersById.Remove(timer.Id);
 			}
 
