@@ -157,13 +157,14 @@ namespace Tornelio.Tests
 			}
 		}
 
-		/// <summary>The shortest timer is a minute: this run waits for it.</summary>
+		/// <summary>The shortest timer is a minute: this run waits for it. It is set right after the only other timer was dismissed.</summary>
 		[Fact]
 		public void J49_AnExpiredTimerCountsUpAndRingsUntilDismissed()
 		{
 			using (var device = LoggedInWith("<string name=\"timerSound\">Ring</string><int name=\"alertSound\" value=\"5\" /><float name=\"alertVolume\" value=\"0.5\" />"))
 			{
-				string screen = device.Run(CookPancakes + "tap CookModeItem_LeftButton\nidle\nbutton Start\nwait 61000\nscreen\n"
+				string screen = device.Run(CookPancakes + "tap CookModeItem_LeftButton\nidle\nbutton Start\nidle\ntap CookModeItem_LeftButton\nmenu CookModeItem_TimerPopup_Dismiss\n"
+					+ "tap CookModeItem_LeftButton\nbutton Start\nwait 61000\nscreen\n"
 					+ "tap CookModeItem_LeftButton\nmenu CookModeItem_TimerPopup_Dismiss\nidle\nscreen");
 
 				Assert.Single(Regex.Matches(screen, "\\[sound\\] ring \\(looping\\) at volume 0\\.5\n"));

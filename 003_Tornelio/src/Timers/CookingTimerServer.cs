@@ -91,6 +91,7 @@ namespace Tornelio.Timers
 			TimerWorker = new BackgroundWorker();
 			TimerWorker.WorkerSupportsCancellation = true;
 			TimerWorker.DoWork += new DoWorkEventHandler(TimerWorker_DoWork);
+			TimerWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(TimerWorker_RunWorkerCompleted);
 		}
 
 		public event CookingTimerEvent TimerAdded;
@@ -117,6 +118,13 @@ namespace Tornelio.Timers
 				}
 				Thread.Sleep(250);
 			}
+		}
+
+		// A timer added after the last one was dismissed, while the worker was still ending, could not start it.
+		private void TimerWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			if (Timers.Count > 0)
+				TimerWorker.RunWorkerAsync();
 		}
 
 		public CookingTimer AddTimer(string title, DateTime endTime)
