@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -47,7 +48,7 @@ namespace Tornelio.Tests
 			using (Device first = NewDevice(), second = NewDevice())
 			{
 				string registered = first.Run("idle\ntap LoginActivity_RegisterButton\nidle\ntap btn_register_signup\nidle\nscreen\n" +
-					Register(email, "secret2", "Passwords do not match") + "screen\n" + Register(email) + "screen").Replace("\r", "");
+					Register(email, "secret2", "Passwords do not match") + "screen\n" + Register("ann@example", answer: "not valid") + Register(email) + "screen").Replace("\r", "");
 				string login = second.Run("idle\ntap LoginActivity_RegisterButton\nidle\n" + Register(email, answer: "already registered") + "screen\nback\nidle\n" +
 					"tap LoginActivity_Submit\nidle\nscreen\ntype LoginActivity_Email " + email + "\ntype LoginActivity_Password wrong1\n" +
 					"tap LoginActivity_Submit\nidle combination is not valid\nscreen\ntype LoginActivity_Password secret1\ntap LoginActivity_Submit\nidle Sync complete\nscreen").Replace("\r", "");
@@ -55,11 +56,14 @@ namespace Tornelio.Tests
 				Assert.Contains("TextView txt_register_error_msg \"First Name is required\"", registered);
 				Assert.Contains("TextView txt_register_error_msg \"Passwords do not match\"", registered);
 				Assert.Contains("Sync complete: Success\n", registered);
+				Assert.DoesNotContain("[crash]", registered);
 				Assert.EndsWith("== HomeActivity: Recipes ==", registered.Substring(0, registered.LastIndexOf("\nmenu:")));
 				Assert.Contains("\"That email address is already registered with another account. Please try again.\"", login);
 				Assert.Contains("TextView LoginActivity_Error \"Email is required\"", login);
 				Assert.Contains("TextView LoginActivity_Error \"That email address and password combination is not valid. Please try again.\"", login);
 				Assert.Contains("Sync complete: Success\n", login);
+				// two logins, each completed once
+				Assert.Equal(2, Regex.Matches(second.Log, "Entered sync manager login complete").Count);
 				Assert.EndsWith("== HomeActivity: Recipes ==", login.Substring(0, login.LastIndexOf("\nmenu:")));
 			}
 		}

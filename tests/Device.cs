@@ -18,6 +18,9 @@ namespace Tornelio.Tests
 		/// <summary>The proxy the device reaches its server through, when not the server's own.</summary>
 		public string Proxy { get; set; }
 
+		/// <summary>What the app logged (its logcat) in the last Run.</summary>
+		public string Log { get; private set; }
+
 		/// <summary>
 		/// A device whose user logged in before: the account is in its preferences.
 		/// </summary>
@@ -72,11 +75,14 @@ namespace Tornelio.Tests
 				start.EnvironmentVariables["DEVICE_SCREEN"] = "large";
 			using (Process device = Process.Start(start))
 			{
+				var log = new System.Text.StringBuilder();
+				device.ErrorDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
 				device.BeginErrorReadLine();
 				device.StandardInput.Write(commands.Replace("\r", "") + "\nquit\n");
 				device.StandardInput.Close();
 				string output = device.StandardOutput.ReadToEnd();
 				device.WaitForExit();
+				Log = log.ToString();
 				return output;
 			}
 		}

@@ -613,6 +613,7 @@ namespace Tornelio
 
         public void Login(string email, string pass)
         {
+            SyncManager.LoginComplete -= SyncManager_LoginComplete;
             SyncManager.LoginComplete += SyncManager_LoginComplete;
             SyncManager.LoginAsync(email, pass);
         }
@@ -653,6 +654,7 @@ namespace Tornelio
 
         public void Register(string firstName, string lastName, string email, string pass)
         {
+            SyncManager.RegisterComplete -= SyncManager_RegisterComplete;
             SyncManager.RegisterComplete += SyncManager_RegisterComplete;
             SyncManager.RegisterAsync(firstName, lastName, email, pass);
         }
