@@ -774,6 +774,7 @@ namespace Tornelio
             if (_SyncTimer != null)
             {
                 _SyncTimer.Stop();
+                _SyncTimer = null;
             }
         }
 
