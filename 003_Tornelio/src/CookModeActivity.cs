@@ -233,6 +233,14 @@ namespace Tornelio
 			base.OnStop();
 		}
 
+		protected override void OnDestroy()
+		{
+			foreach (var item in _Items)
+				item.Unbind();
+
+			base.OnDestroy();
+		}
+
 		public override void OnBackPressed()
 		{
 			PepperApp.BlockResumeSync = true;

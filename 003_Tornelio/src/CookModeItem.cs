@@ -110,9 +110,14 @@ namespace Tornelio
 		Animation _CookTimerAnimation;
 
 		/// <summary>
-		/// Created and started by Bind; it ticks every second for the life of the row.
+		/// Created and started by Bind; it ticks every second until Unbind stops it.
 		/// </summary>
 		public Timer DisplayTimer { get; set; }
+
+		/// <summary>
+		/// Bind's handlers on the application's timers, which Unbind takes off again.
+		/// </summary>
+		private CookingTimerEvent _TimerDismissed, _TimerAdded;
 
 		public CookModeItem(Context ctx) : base(ctx) { }
 		public CookModeItem(Context ctx, IAttributeSet attr) : base(ctx, attr) { }
@@ -224,7 +229,7 @@ namespace Tornelio
 			this._CookTimerAnimation = AnimationUtils.LoadAnimation(CookModeActivity.Instance, Resource.Animation.timerAnimation);
 			// If the first timer is dismissed while a second exists, the second moves into the
 			// first slot. This keeps Timer1 set whenever Timer2 is set.
-			TornelioApplication.Instance.Timers.TimerDismissed += (timer) =>
+			_TimerDismissed = (timer) =>
 			{
 				if (timer == Timer1)
 				{
@@ -238,14 +243,27 @@ namespace Tornelio
 				else if (timer == Timer2)
 					this.Timer2 = null;
 			};
+			TornelioApplication.Instance.Timers.TimerDismissed += _TimerDismissed;
 			// Any timer added anywhere triggers a rescan by this row's title.
-			TornelioApplication.Instance.Timers.TimerAdded += (a) =>
+			_TimerAdded = (a) =>
 			{
 				CheckForExistingTimers();
 			};
+			TornelioApplication.Instance.Timers.TimerAdded += _TimerAdded;
 
 			CheckForExistingTimers();
 			UpdateTimerDisplay();
+		}
+
+		/// <summary>
+		/// Takes Bind's handlers off the application's timers and stops the display timer, so that
+		/// nothing keeps a discarded row alive; the cook-mode activity calls it when it is destroyed.
+		/// </summary>
+		public void Unbind()
+		{
+			TornelioApplication.Instance.Timers.TimerDismissed -= _TimerDismissed;
+			TornelioApplication.Instance.Timers.TimerAdded -= _TimerAdded;
+			DisplayTimer.Stop();
 		}
 
 		/// <summary>
