@@ -221,6 +221,7 @@ namespace Tornelio
 			_ChangedConfigurationOnPause = false;
 
 			_Instance = this;
+			IsShowing = true;
 			
 			base.OnResume();
 		}
