@@ -102,6 +102,10 @@ namespace Tornelio
 
 		protected override void OnDestroy ()
 		{
+			if (_Status != null)
+			{
+				_Status.Dismiss();
+			}
 			base.OnDestroy();
 		}
 		
