@@ -26,6 +26,7 @@ namespace Tornelio
 			if (_Player != null)
 			{
 				_Player.Stop();
+				_Player.Release();
 				_Player = null;
 			}
 		}

@@ -287,6 +287,7 @@ namespace Android.Media
 		public void SetVolume(float leftVolume, float rightVolume) { _Volume = leftVolume; }
 		public void Start() { Device.Log("[sound] " + _Sound + (Looping ? " (looping)" : "") + " at volume " + _Volume); }
 		public void Stop() { Device.Log("[sound] " + _Sound + " stopped"); }
+		public void Release() { }
 	}
 
 	/// <summary>This device reads no EXIF tags: every tag answers its default.</summary>
