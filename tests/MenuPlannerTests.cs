@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using SQLite;
 using Xunit;
 
 namespace Tornelio.Tests
@@ -105,12 +108,18 @@ namespace Tornelio.Tests
 		{
 			using (var device = Device.LoggedIn())
 			{
-				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + "tap listMenus 0\nidle\nmenu item_home_edit_menu\nidle\n"
+				string screen = device.Run(ToMenus + Device.NewMenu("Weeknight") + "wait 2100\ntap listMenus 0\nidle\nmenu item_home_edit_menu\nidle\n"
 					+ "type menuTitle Weeknight Dinners\ntype menuNotes Quick ones\ntap menuTags\nidle\ntype editTextEditTag Fast\nenter editTextEditTag\nidle\nbutton Done\nidle\n"
 					+ "button Save\nidle\nscreen\nmenu item_home_edit_menu\nidle\nscreen");
 
 				Assert.Contains("TextView title \"Weeknight Dinners\"", screen);
 				Assert.Contains("== dialog: Edit Menu ==\nLinearLayout\n  EditText menuTitle \"Weeknight Dinners\"\n  Button menuTags \"fast\"\n  EditText menuNotes \"Quick ones\"", screen);
+				// the edit, two seconds after the menu was made, keeps its creation time
+				using (var db = new SQLiteConnection(new SQLiteConnectionString(Path.Combine(device.Home, ".config", "recipes_2.db"), SQLiteOpenFlags.ReadOnly, false, dateTimeStringFormat: "yyyy-MM-dd HH:mm:ss")))
+				{
+					Data.Menu menu = db.Table<Data.Menu>().Single();
+					Assert.True(menu.LastModified - menu.Created >= TimeSpan.FromSeconds(2));
+				}
 			}
 		}
 

@@ -99,7 +99,6 @@ namespace Tornelio
 								menu.Title = titleValue;
 							}
 							menu.Note = _Notes.Text;
-							menu.Created = DateTime.Now.ToUniversalTime();
 							menu.LastModified = DateTime.Now.ToUniversalTime();
 							menu.ModifiedLocally = true;
 							lock (RecipeDataContext.Instance)
