@@ -45,9 +45,13 @@ namespace Tornelio.Tests
 			using (var device = Device.LoggedIn())
 			{
 				string screen = device.Run(Device.NewRecipe("Pancakes") + "menu item_home_grid_view\nidle\nscreen\ntap recipelist_gridview 0\nidle\nscreen\n"
-					+ "menu home\nidle\nmenu item_home_grid_view\nidle\nscreen", true).Replace("\r", "");
+					+ "menu home\nidle\nmenu item_home_grid_view\nidle\nscreen\n"
+					// toggled again, each view opens a tapped recipe once
+					+ "menu item_home_grid_view\nidle\ntap recipelist_gridview 0\nidle\nmenu home\nidle\n"
+					+ "menu item_home_grid_view\nidle\nmenu item_home_grid_view\nidle\nmenu item_home_grid_view\nidle\ntap recipelist_listview 0\nidle", true).Replace("\r", "");
 				string[] screens = screen.Split(new[] { "> screen" }, StringSplitOptions.None);
 
+				Assert.Equal(3, screen.Split(new[] { "Event recipe_opendetail" }, StringSplitOptions.None).Length - 1);
 				Assert.Contains("item_home_grid_view \"List View\"", screens[1]);
 				Assert.Contains("ImageButton recipelist_gridbutton (selected) (disabled)", screens[1]);
 				Assert.Contains("GridView recipelist_gridview\n          0: RelativeLayout\n            TextView recipeGridItemText \"Pancakes\"", screens[1]);

@@ -31,6 +31,8 @@ namespace Tornelio
 		ImageView _SortArrow;
 		TextView _FilterText;
 		TextView PaddingFooter;
+		EventHandler<AdapterView.ItemClickEventArgs> _ListItemClick;
+		EventHandler<AdapterView.ItemClickEventArgs> _GridItemClick;
 
 		public static RecipesFragment NewInstance() 
 		{ 
@@ -371,7 +373,8 @@ namespace Tornelio
 				_RecipeList.EmptyView = _NoItems;
 			}
 			
-			_RecipeList.ItemClick += (sender, e) =>
+			_RecipeList.ItemClick -= _ListItemClick;
+			_RecipeList.ItemClick += _ListItemClick = (sender, e) =>
 			{
 				ListItemClicked((int)e.Id);
 			};
@@ -386,7 +389,8 @@ namespace Tornelio
 				_GridView.EmptyView = _NoItems;
 			}
 			
-			_GridView.ItemClick += (sender, e) =>
+			_GridView.ItemClick -= _GridItemClick;
+			_GridView.ItemClick += _GridItemClick = (sender, e) =>
 			{
 				ListItemClicked((int)e.Id);
 			};
