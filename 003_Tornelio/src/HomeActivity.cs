@@ -389,7 +389,7 @@ namespace Tornelio
             // Pressed search button, either redirect to recipe detail or show search fragment with results
             if (intent.Action == Intent.ActionSearch)
             {
-                string query = intent.Extras.Get("user_query").ToString();
+                string query = intent.GetStringExtra("user_query");
                 if (string.IsNullOrEmpty(query))
                 {
                     query = intent.GetStringExtra(SearchManager.Query);

@@ -71,7 +71,7 @@ namespace Tornelio
 		{
 			if (intent.Action == Intent.ActionSearch)
 			{
-				string query = intent.Extras.Get("user_query").ToString();
+				string query = intent.GetStringExtra("user_query");
 				if (string.IsNullOrEmpty(query))
 					query = intent.GetStringExtra("query");
 				

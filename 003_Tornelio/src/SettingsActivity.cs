@@ -149,7 +149,7 @@ namespace Tornelio
 				string query = string.Empty;
 				int recipeId = -1;
 
-				query = intent.Extras.Get("user_query").ToString();
+				query = intent.GetStringExtra("user_query");
 				if (string.IsNullOrEmpty(query))
 				{
 					query = intent.GetStringExtra("query");
