@@ -61,7 +61,8 @@ namespace Tornelio {
 
 		public override void OnResume() {
 			Tornelio.Data.RecipeDataContext.RecipesModified += RecipesModified;
-			_Detail.AdjustBottomPadding();
+			if (_Detail != null)
+				_Detail.AdjustBottomPadding();
 			base.OnResume();
 		}
 
@@ -71,7 +72,8 @@ namespace Tornelio {
 		}
 
 		public override void OnDetach() {
-			_Detail.DisposeThumb();
+			if (_Detail != null)
+				_Detail.DisposeThumb();
 			base.OnDetach();
 		}
 
@@ -116,7 +118,8 @@ namespace Tornelio {
 
 		public void ChangeMultiplier(string multiplier) {
 			Multiplier = multiplier;
-			_Detail.RefreshMultiplier(multiplier);
+			if (_Detail != null)
+				_Detail.RefreshMultiplier(multiplier);
 		}
 	}
 }
