@@ -219,7 +219,7 @@ namespace Tornelio
 
 			_AddItem.ClearFocus ();
 			var imm = Activity.GetSystemService (Android.Content.Context.InputMethodService) as InputMethodManager;
-			imm.HideSoftInputFromWindow (Activity.CurrentFocus.WindowToken, HideSoftInputFlags.None);
+			imm.HideSoftInputFromWindow (_AddItem.WindowToken, HideSoftInputFlags.None);
 
 		}
 		private void UpdateMenuListChecked ()
