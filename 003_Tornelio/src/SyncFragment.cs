@@ -88,10 +88,10 @@ namespace Tornelio
 
 		public override void OnSaveInstanceState (Bundle outState)
 		{
-			// Saves what the view is currently showing, under the same keys that OnCreate reads
-			// back.
-			outState.PutString (STATE_TEXT, TextView.Text);
-			outState.PutBoolean (STATE_VISIBLE, View.Visibility == ViewStates.Visible);
+			// Saves the stored text and what the panel shows (the stored value when there is no
+			// view), under the same keys that OnCreate reads back.
+			outState.PutString (STATE_TEXT, _Text);
+			outState.PutBoolean (STATE_VISIBLE, Visible);
 
 			// let the base bundle the view states
 			base.OnSaveInstanceState (outState);
