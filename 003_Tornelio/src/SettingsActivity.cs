@@ -28,6 +28,7 @@ namespace Tornelio
 	public class SettingsActivity : PreferenceActivity
 	{
 		private ProgressDialog _ErrorDialog;
+		private EventHandler _ErrorReportComplete;
 		
 		protected override void OnCreate (Bundle bundle)
 		{	
@@ -130,7 +131,7 @@ namespace Tornelio
 			}
 			
 			// only complete on success
-			TornelioApplication.Instance.SyncManager.ErrorReportComplete += (a, b) => 
+			TornelioApplication.Instance.SyncManager.ErrorReportComplete += _ErrorReportComplete = (a, b) => 
 			{ 
 				this.RunOnUiThread(() => 
 				{ 
@@ -182,6 +183,12 @@ namespace Tornelio
 			sharedTimerPrefs.StopSound();
 			
 			base.OnPause ();
+		}
+
+		protected override void OnDestroy ()
+		{
+			TornelioApplication.Instance.SyncManager.ErrorReportComplete -= _ErrorReportComplete;
+			base.OnDestroy ();
 		}
 
 		private void GenerateReport()
