@@ -735,7 +735,7 @@ namespace Tornelio
                 case Resource.Id.item_home_grid_view:
                     if (this.CurrentFragment is RecipesFragment)
                     {
-                        _RecipeListFragment.ToggleListView();
+                        ((RecipesFragment)this.CurrentFragment).ToggleListView();
                         InvalidateOptionsMenu();
                         return true;
                     }
