@@ -81,6 +81,8 @@ namespace Tornelio
 				switch (recipeId)
 				{
 					case 0:
+						_Query = query;
+						_NoResults.Text = string.Format("No results found for \"{0}\"", _Query);
 						_Results = RecipeDataContext.Instance.SearchRecipes(query, 100);
 						_RecipeList.Adapter = new ArrayAdapter(this, Resource.Layout.RecipeItem, _Results);
 						_RecipeList.Invalidate();
