@@ -491,6 +491,8 @@ namespace Tornelio
 		
 		void AddPaddingFooter()
 		{
+			if (PaddingFooter != null)
+				_RecipeList.RemoveFooterView(PaddingFooter);
 			PaddingFooter = new TextView(Activity);
 			PaddingFooter.SetHeight(48);
 			_RecipeList.AddFooterView(PaddingFooter);
