@@ -14,7 +14,7 @@ namespace Tornelio.Tests
 	{
 		static Recipe SaveRecipe(RecipeDataContext db, string title, string source = null, bool favorite = false, DateTime? modified = null)
 		{
-			var recipe = new Recipe { RemoteId = -1, Title = title, NormalizedTitle = title, Source = source, Favorite = favorite, LastModified = modified ?? DateTime.UtcNow };
+			var recipe = new Recipe { RemoteId = -1, Title = title, NormalizedTitle = title, Source = source, Favorite = favorite, Created = modified ?? DateTime.UtcNow, LastModified = modified ?? DateTime.UtcNow };
 			db.Insert(recipe);
 			return recipe;
 		}
@@ -100,6 +100,13 @@ namespace Tornelio.Tests
 			Assert.Equal(new[] { "Apple pie", "Bread" }, titles(db.GetRecipeListByDate(0, true, true, null, new string[0])));
 			Assert.Equal(2, db.GetRecipeCount(false, new[] { baking }, null));
 			Assert.Equal(new[] { "Blog", "Grandma" }, db.GetRecipeSources().Select(s => s.Name));
+			Assert.Equal(new[] { "Soup", "Bread" }, titles(db.GetMostRecentRecipes(2).ToArray()));
+
+			var stew = SaveRecipe(db, "Mom's stew");
+			RecipeFreeTextParser.FillRecipeIngredientsFromFreeText(stew, "1 cup Dad's broth");
+			Assert.Equal(1, db.GetRecipeCountForSearch("mom's"));
+			Assert.Equal(new[] { "Mom's stew" }, db.SearchRecipes("Mom's", 10).Select(r => r.Text));
+			Assert.Equal(new[] { "Mom's stew" }, db.SearchRecipeIngredients(0, 10, "Dad's broth").Select(i => i.RecipeTitle));
 		}
 
 		[Fact]

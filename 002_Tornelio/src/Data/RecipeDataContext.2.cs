@@ -473,7 +473,7 @@ namespace Tornelio.Data
 			lock (Instance)
 			{
 				return
-					this.Table<Recipe>().OrderBy(r => r.Created).Take(count).ToList();
+					this.Table<Recipe>().Where(r => r.DeletedLocally == false).OrderByDescending(r => r.Created).Take(count).ToList();
 			}
 		}
 
@@ -861,7 +861,7 @@ namespace Tornelio.Data
 			{
 				SQLite.SQLiteCommand comm = new SQLite.SQLiteCommand(this);
 				comm.CommandText = "SELECT COUNT(Id) FROM Recipe WHERE NormalizedTitle LIKE ? AND DeletedLocally = 0";
-				comm.Bind("%" + Clean(text) + "%");
+				comm.Bind("%" + text + "%");
 				return comm.ExecuteScalar<int>();
 			}
 		}
@@ -877,7 +877,7 @@ namespace Tornelio.Data
 			lock (Instance)
 			{
 				var retVal = new List<SearchResultItem>();
-				var results = Query<Recipe>(string.Format("select * from Recipe where DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0}", limit), "%" + Clean(text) + "%");
+				var results = Query<Recipe>(string.Format("select * from Recipe where DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0}", limit), "%" + text + "%");
 				foreach (var r in results)
 				{
 					var sri = new SearchResultItem();
@@ -956,7 +956,7 @@ namespace Tornelio.Data
 			lock (Instance)
 			{
 				return
-					Query<RecipeSearchItem>(string.Format("SELECT Id, Title, Source, ImageUrl FROM Recipe WHERE DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0} OFFSET {1}", count, index), "%" + Clean(text) + "%");
+					Query<RecipeSearchItem>(string.Format("SELECT Id, Title, Source, ImageUrl FROM Recipe WHERE DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0} OFFSET {1}", count, index), "%" + text + "%");
 			}
 		}
 
@@ -972,7 +972,7 @@ namespace Tornelio.Data
 			lock (Instance)
 			{
 				return
-					Query<Recipe>(string.Format("SELECT * FROM Recipe WHERE DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0} OFFSET {1}", count, index), "%" + Clean(text) + "%");
+					Query<Recipe>(string.Format("SELECT * FROM Recipe WHERE DeletedLocally = 0 AND NormalizedTitle LIKE ? LIMIT {0} OFFSET {1}", count, index), "%" + text + "%");
 			}
 		}
 
@@ -988,7 +988,7 @@ namespace Tornelio.Data
 			lock (Instance)
 			{
 				return
-					Query<IngredientSearchItem>(string.Format ("SELECT r.Id AS RecipeId, r.Source AS RecipeSource, r.Title AS RecipeTitle, r.ImageUrl AS RecipeImageUrl, i.Quantity AS IngredientQuantity, i.Text AS IngredientText, COUNT( r.Id ) AS HitCount FROM Ingredient i JOIN IngredientGroup ig ON ig.Id = i.GroupId JOIN Recipe r ON r.Id = ig.RecipeId WHERE i.Text LIKE ? AND r.DeletedLocally = 0 GROUP BY r.Id ORDER BY r.Title LIMIT {0} OFFSET {1}", count, index), "%" + Clean(text) + "%");
+					Query<IngredientSearchItem>(string.Format ("SELECT r.Id AS RecipeId, r.Source AS RecipeSource, r.Title AS RecipeTitle, r.ImageUrl AS RecipeImageUrl, i.Quantity AS IngredientQuantity, i.Text AS IngredientText, COUNT( r.Id ) AS HitCount FROM Ingredient i JOIN IngredientGroup ig ON ig.Id = i.GroupId JOIN Recipe r ON r.Id = ig.RecipeId WHERE i.Text LIKE ? AND r.DeletedLocally = 0 GROUP BY r.Id ORDER BY r.Title LIMIT {0} OFFSET {1}", count, index), "%" + text + "%");
 			}
 		}
 
@@ -998,7 +998,7 @@ namespace Tornelio.Data
 			{
 				SQLite.SQLiteCommand comm = new SQLite.SQLiteCommand(this);
 				comm.CommandText = "SELECT COUNT(*) FROM ( SELECT r.Id FROM Ingredient i JOIN IngredientGroup ig ON ig.Id = i.GroupId JOIN Recipe r ON r.Id = ig.RecipeId WHERE i.Text LIKE ? AND r.DeletedLocally = 0 GROUP BY r.Id )";
-				comm.Bind("%" + Clean(text) + "%");
+				comm.Bind("%" + text + "%");
 				return comm.ExecuteScalar<int>();
 			}
 		}
