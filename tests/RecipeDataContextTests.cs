@@ -61,9 +61,18 @@ namespace Tornelio.Tests
 			db.Insert(menu);
 			db.AddRecipeToMenu(recipe, menu, "1");
 			db.CreateCookingSchedule(recipe, MealType.Dinner, "1", DateTime.Today);
+			Assert.True(db.CreateCookingSchedule(recipe, MealType.Lunch, "1", DateTime.Today));
+			db.CreateCookingSchedule(menu, MealType.Dinner, DateTime.Today.AddDays(1));
+			Assert.True(db.CreateCookingSchedule(menu, MealType.Lunch, DateTime.Today.AddDays(1)));
 			db.AddRecipeToShoppingList(recipe, null);
+			var told = new SemaphoreSlim(0);
+			DatabaseModificationEventHandler<ShoppingListItem> handler = mods => { if (mods.Any(m => m.Item.RecipeClientId == -1)) told.Release(); };
+			RecipeDataContext.ShoppingListItemsModified += handler;
 
 			db.DeleteRecipe(recipe);
+			bool itemTold = told.Wait(5000);
+			RecipeDataContext.ShoppingListItemsModified -= handler;
+			Assert.True(itemTold);
 
 			Assert.Null(db.GetRecipeById(recipe.Id));
 			Assert.Equal(0, db.Table<Ingredient>().Count() + db.Table<Direction>().Count() + db.Table<ItemTag>().Count());

@@ -199,15 +199,15 @@ namespace Tornelio.Data
 			{
 				IsInModificationBatch = false;
 				if (QueuedRecipeModifications.Count > 0 && RecipesModified != null)
-					ThreadPool.QueueUserWorkItem(callback => { RecipesModified(QueuedRecipeModifications); });
+					ThreadPool.QueueUserWorkItem(mods => { RecipesModified((List<DatabaseModification<Recipe>>)mods); }, QueuedRecipeModifications);
 				if (QueuedMenuModifications.Count > 0 && MenusModified != null)
-					ThreadPool.QueueUserWorkItem(callback => { MenusModified(QueuedMenuModifications); });
+					ThreadPool.QueueUserWorkItem(mods => { MenusModified((List<DatabaseModification<Menu>>)mods); }, QueuedMenuModifications);
 				if (QueuedCookingScheduleModifications.Count > 0 && CookingSchedulesModified != null)
-					ThreadPool.QueueUserWorkItem(callback => { CookingSchedulesModified(QueuedCookingScheduleModifications); });
+					ThreadPool.QueueUserWorkItem(mods => { CookingSchedulesModified((List<DatabaseModification<CookingSchedule>>)mods); }, QueuedCookingScheduleModifications);
 				if (QueuedShoppingListItemModifications.Count > 0 && ShoppingListItemsModified != null)
-					ThreadPool.QueueUserWorkItem(callback => { ShoppingListItemsModified(QueuedShoppingListItemModifications); });
+					ThreadPool.QueueUserWorkItem(mods => { ShoppingListItemsModified((List<DatabaseModification<ShoppingListItem>>)mods); }, QueuedShoppingListItemModifications);
 				if (QueuedTagModifications.Count > 0 && TagsModified != null)
-					ThreadPool.QueueUserWorkItem(callback => { TagsModified(QueuedTagModifications); });
+					ThreadPool.QueueUserWorkItem(mods => { TagsModified((List<DatabaseModification<Tag>>)mods); }, QueuedTagModifications);
 			}
 		}
 
@@ -1694,7 +1694,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var test = Table<CookingSchedule>().Where(c => c.Date == date.Date && c.RecipeId == recipe.Id).SingleOrDefault();
+				var test = Table<CookingSchedule>().Where(c => c.Date == date.Date && c.Meal == meal && c.RecipeId == recipe.Id && c.Deleted == false).SingleOrDefault();
 				if (test == null)
 				{
 					var planner = new CookingSchedule();
@@ -1728,7 +1728,7 @@ namespace Tornelio.Data
 		{
 			lock (Instance)
 			{
-				var test = Table<CookingSchedule>().Where(c => c.Date == date.Date && c.MenuId == menu.Id).SingleOrDefault();
+				var test = Table<CookingSchedule>().Where(c => c.Date == date.Date && c.Meal == meal && c.MenuId == menu.Id && c.Deleted == false).SingleOrDefault();
 				if (test == null)
 				{
 					var planner = new CookingSchedule();
