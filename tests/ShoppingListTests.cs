@@ -66,6 +66,21 @@ namespace Tornelio.Tests
 
 			flour.Complete = true;
 			Assert.Equal(1, db.ShoppingListItemUncheckedCount());
+
+			db.ClearShoppingList();
+			var tart = SaveAnalyzedRecipe(db, "Tart", "1 egg\n1 Bread");
+			var link = tart.IngredientGroups[0].Ingredients[1];
+			link.LinkedRecipeRemoteId = bread.RemoteId = 7;
+			db.Update(link);
+			db.Update(bread);
+			foreach (var text in new[] { "2 cups zest", "1 cup grits" })
+			{
+				var item = new ShoppingListItem { Text = text, ShoppingListClientId = db.CurrentShoppingList().Id };
+				IngredientAnalyzer.ParseShoppingItem(item);
+				db.Insert(item);
+			}
+			db.AddRecipeToShoppingList(tart, null);
+			Assert.Equal(new[] { "1 cup flour", "1 egg", "1 Bread", "2 cups zest", "1 cup grits" }, db.GetMergedShoppingList(db.GetShoppingListItemsForAnalysis()).SelectMany(g => g.Items).Select(i => i.Display));
 		}
 	}
 }

@@ -492,7 +492,7 @@ namespace Tornelio.Data
 				var grp = new MergedShoppingListGroup();
 				foreach (var item in ungrouped)
 				{
-					if (item.ParserIngredientVariationId != 0)
+					if (item.ParserIngredientVariationId > 0)
 					{
 						if (grp.ItemsByIngredient.ContainsKey(item.ParserIngredientId))
 						{
@@ -725,7 +725,7 @@ namespace Tornelio.Data
 					foreach (var nid in nestedRecipes)
 					{
 						var nested = GetRecipeByRemoteId(nid);
-						if (nested != null && Table<ShoppingListItem>().Count(i => i.RecipeClientId == nested.Id && !i.DeletedLocally) == 0)
+						if (nested != null && Table<ShoppingListItem>().Count(i => i.RecipeClientId == nested.Id && !i.DeletedLocally && i.ShoppingListClientId == list.Id) == 0)
 							AddRecipeToShoppingList(nested, multiplier, false);
 					}
 
