@@ -113,7 +113,7 @@ namespace Tornelio.Data
 				mod.Add(new DatabaseModification<Recipe>(type, rec));
 				if (RecipesModified != null)
 				{
-					Task.Factory.StartNew(() => { RecipesModified.Invoke(mod); });
+					Task.Factory.StartNew(() => { RecipesModified?.Invoke(mod); });
 				}
 			}
 			else if (obj is Menu)
@@ -123,7 +123,7 @@ namespace Tornelio.Data
 				mod.Add(new DatabaseModification<Menu>(type, menu));
 				if (MenusModified != null)
 				{
-					ThreadPool.QueueUserWorkItem(callback => { MenusModified.Invoke(mod); });
+					ThreadPool.QueueUserWorkItem(callback => { MenusModified?.Invoke(mod); });
 				}
 			}
 			else if (obj is CookingSchedule)
@@ -133,7 +133,7 @@ namespace Tornelio.Data
 				mod.Add(new DatabaseModification<CookingSchedule>(type, cookingSchedule));
 				if (CookingSchedulesModified != null)
 				{
-					ThreadPool.QueueUserWorkItem(callback => { CookingSchedulesModified.Invoke(mod); });
+					ThreadPool.QueueUserWorkItem(callback => { CookingSchedulesModified?.Invoke(mod); });
 				}
 			}
 			else if (obj is ShoppingListItem)
@@ -143,7 +143,7 @@ namespace Tornelio.Data
 				mod.Add(new DatabaseModification<ShoppingListItem>(type, shoppingListItem));
 				if (ShoppingListItemsModified != null)
 				{
-					ThreadPool.QueueUserWorkItem(callback => { ShoppingListItemsModified.Invoke(mod); });
+					ThreadPool.QueueUserWorkItem(callback => { ShoppingListItemsModified?.Invoke(mod); });
 				}
 			}
 			else if (obj is Tag)
@@ -153,7 +153,7 @@ namespace Tornelio.Data
 				mod.Add(new DatabaseModification<Tag>(type, tag));
 				if (TagsModified != null)
 				{
-					ThreadPool.QueueUserWorkItem(callback => { TagsModified.Invoke(mod); });
+					ThreadPool.QueueUserWorkItem(callback => { TagsModified?.Invoke(mod); });
 				}
 			}
 		}
@@ -199,15 +199,15 @@ namespace Tornelio.Data
 			{
 				IsInModificationBatch = false;
 				if (QueuedRecipeModifications.Count > 0 && RecipesModified != null)
-					ThreadPool.QueueUserWorkItem(mods => { RecipesModified((List<DatabaseModification<Recipe>>)mods); }, QueuedRecipeModifications);
+					ThreadPool.QueueUserWorkItem(mods => { RecipesModified?.Invoke((List<DatabaseModification<Recipe>>)mods); }, QueuedRecipeModifications);
 				if (QueuedMenuModifications.Count > 0 && MenusModified != null)
-					ThreadPool.QueueUserWorkItem(mods => { MenusModified((List<DatabaseModification<Menu>>)mods); }, QueuedMenuModifications);
+					ThreadPool.QueueUserWorkItem(mods => { MenusModified?.Invoke((List<DatabaseModification<Menu>>)mods); }, QueuedMenuModifications);
 				if (QueuedCookingScheduleModifications.Count > 0 && CookingSchedulesModified != null)
-					ThreadPool.QueueUserWorkItem(mods => { CookingSchedulesModified((List<DatabaseModification<CookingSchedule>>)mods); }, QueuedCookingScheduleModifications);
+					ThreadPool.QueueUserWorkItem(mods => { CookingSchedulesModified?.Invoke((List<DatabaseModification<CookingSchedule>>)mods); }, QueuedCookingScheduleModifications);
 				if (QueuedShoppingListItemModifications.Count > 0 && ShoppingListItemsModified != null)
-					ThreadPool.QueueUserWorkItem(mods => { ShoppingListItemsModified((List<DatabaseModification<ShoppingListItem>>)mods); }, QueuedShoppingListItemModifications);
+					ThreadPool.QueueUserWorkItem(mods => { ShoppingListItemsModified?.Invoke((List<DatabaseModification<ShoppingListItem>>)mods); }, QueuedShoppingListItemModifications);
 				if (QueuedTagModifications.Count > 0 && TagsModified != null)
-					ThreadPool.QueueUserWorkItem(mods => { TagsModified((List<DatabaseModification<Tag>>)mods); }, QueuedTagModifications);
+					ThreadPool.QueueUserWorkItem(mods => { TagsModified?.Invoke((List<DatabaseModification<Tag>>)mods); }, QueuedTagModifications);
 			}
 		}
 
