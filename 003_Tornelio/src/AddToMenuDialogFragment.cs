@@ -69,5 +69,11 @@ namespace Tornelio
 			var result = builder.Create();
 			return result;
 		}
+
+		public override void OnDetach()
+		{
+			_MenuAdapter.Dispose();
+			base.OnDetach();
+		}
 	}
 }

@@ -172,6 +172,12 @@ namespace Tornelio
 			base.OnPause ();
 		}
 
+		public override void OnDetach ()
+		{
+			MenuListAdapter.Dispose ();
+			base.OnDetach ();
+		}
+
 		private void BindMenu (int menuId, View view)
 		{
 			if (view == null)

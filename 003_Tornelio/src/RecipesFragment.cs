@@ -83,6 +83,7 @@ namespace Tornelio
 		public override void OnDetach()
 		{
 			DisposeThumbs();
+			_RecipeAdapter.Dispose();
 		
 			base.OnDetach();
 		}
@@ -188,6 +189,7 @@ namespace Tornelio
 			else
 			{
 				// Phone
+				_RecipeAdapter.Dispose();
 				_RecipeAdapter = new RecipeListAdapter(Activity, PepperApp.UseRecipeGrid);
 				UpdateAdapterSettings();
 				
@@ -210,6 +212,7 @@ namespace Tornelio
 				_GridView.Adapter = null;
 				_RecipeList.Visibility = ViewStates.Visible;
 				
+				_RecipeAdapter.Dispose();
 				_RecipeAdapter = new RecipeListAdapter(Activity, PepperApp.UseRecipeGrid);
 				UpdateAdapterSettings();
 				
@@ -228,6 +231,7 @@ namespace Tornelio
 				_RecipeList.Adapter = null;
 				_GridView.Visibility = ViewStates.Visible;
 				
+				_RecipeAdapter.Dispose();
 				_RecipeAdapter = new RecipeListAdapter(Activity, PepperApp.UseRecipeGrid);
 				UpdateAdapterSettings();
 				

@@ -27,6 +27,11 @@ namespace Java.Lang
 
 		public virtual void Dispose()
 		{
+			Dispose(true);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
 		}
 
 		public static implicit operator Object(string value)

@@ -56,6 +56,12 @@ namespace Tornelio.Data.Adapters
 			this._MenuCache.Clear();
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			RecipeDataContext.MenusModified -= MenusModified;
+			base.Dispose(disposing);
+		}
+
 		#region implemented abstract members of BaseAdapter
 		
 		public override int Count

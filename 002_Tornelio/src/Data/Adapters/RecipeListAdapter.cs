@@ -57,6 +57,7 @@ namespace Tornelio.Data.Adapters
 
 		private List<Recipe> _RecipeCache = new List<Recipe>();
 		private int _RecipeCount = 0;
+		private DatabaseModificationEventHandler<Recipe> _RecipesModified;
 
 		public RecipeListAdapter(Context ctx, Boolean useRecipeGrid) 
 		{
@@ -82,7 +83,7 @@ namespace Tornelio.Data.Adapters
 				_ListItemSourceViewId = _Context.Resources.GetIdentifier("recipeListItemSource", "id", _Context.PackageName);
 			}
 
-			RecipeDataContext.RecipesModified += delegate(List<DatabaseModification<Recipe>> modifications) 
+			RecipeDataContext.RecipesModified += _RecipesModified = delegate(List<DatabaseModification<Recipe>> modifications) 
 			{
 				Utility.Log("Resetting recipe datasource");
 				
@@ -97,6 +98,12 @@ namespace Tornelio.Data.Adapters
 		{
 			this._RecipeCount = 0;
 			this._RecipeCache.Clear();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			RecipeDataContext.RecipesModified -= _RecipesModified;
+			base.Dispose(disposing);
 		}
 
 		#region implemented abstract members of BaseAdapter
