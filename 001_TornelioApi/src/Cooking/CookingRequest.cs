@@ -6,7 +6,6 @@
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization.Json;
 
 namespace Tornelio.Api.Cooking
 {
