@@ -37,8 +37,8 @@ namespace Tornelio.Data
 		}
 
 		/// <summary>
-		/// As in the first commit's sqlite-net: a begin inside a transaction joins it (the package
-		/// throws), and the first commit ends it.
+		/// A begin inside a transaction joins it (sqlite-net's own begin throws there), and the
+		/// first Commit() ends it.
 		/// </summary>
 		public new void BeginTransaction()
 		{
