@@ -57,7 +57,7 @@ namespace Tornelio.Data
 			int? keyToDelete = null;
 			foreach (var k in ItemsByIngredient.Keys)
 			{
-				if ((object)ItemsByIngredient[k] == (object)item)
+				if (ItemsByIngredient[k] == item)
 				{
 					keyToDelete = k;
 					break;
