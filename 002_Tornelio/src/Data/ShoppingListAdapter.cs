@@ -83,14 +83,14 @@ namespace Tornelio.Data
 			v.Tag = string.Format("{0}|{1}", groupPosition, childPosition);
 
 			var btn = v.FindViewById<ImageView>(RowEditId);
-			(btn as View).Tag = (string.Format("{0}|{1}", groupPosition, childPosition));
-			(btn as View).Clickable = true;
+			btn.Tag = string.Format("{0}|{1}", groupPosition, childPosition);
+			btn.Clickable = true;
 
 			if (convertView == null)
 			{
 				v.Clickable = true;
 				v.Focusable = true;
-				(v as View).Click += container_Click;
+				v.Click += container_Click;
 				btn.Click += edit_Click;
 			}
 
@@ -124,7 +124,7 @@ namespace Tornelio.Data
 			var idx = btn.Tag.ToString().Split('|');
 			
 			if (ItemEdit != null)
-				ItemEdit(Convert.ToInt32(idx[0]), Convert.ToInt32(idx[1]), (sender as ImageButton));
+				ItemEdit(Convert.ToInt32(idx[0]), Convert.ToInt32(idx[1]), btn);
 		}
 
 		void container_Click(object sender, EventArgs e)
