@@ -162,9 +162,9 @@ namespace Tornelio.Data
 			var v = (convertView ?? LayoutInflater.FromContext(_Context)
 				.Inflate(HeaderViewId, parent, false)) as RelativeLayout;
 
-			bool isCompleted = Mode == ShoppingListMode.ByAisle ? AislesExpanded[groupPosition] : RecipesExpanded[groupPosition];
+			bool sectionExpanded = Mode == ShoppingListMode.ByAisle ? AislesExpanded[groupPosition] : RecipesExpanded[groupPosition];
 
-			if (!isCompleted)
+			if (!sectionExpanded)
 				v.SetBackgroundDrawable(_Context.Resources.GetDrawable(HeaderBackgroundCompleteId));
 			else
 				v.SetBackgroundDrawable(_Context.Resources.GetDrawable(HeaderBackgroundId));
