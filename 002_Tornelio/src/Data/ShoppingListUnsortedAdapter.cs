@@ -56,8 +56,7 @@ namespace Tornelio.Data
 			var tv = v.FindViewById<TextView>(_TextViewId);
 			var imgAct = v.FindViewById<ImageView>(_ActivityViewId);
 
-			var txt = item.DisplayText;
-			tv.Text = txt;
+			tv.Text = item.DisplayText;
 
 			if (ShoppingAnalyzerQueue.ContainsItem(item))
 			{
