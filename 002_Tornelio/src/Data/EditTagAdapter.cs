@@ -26,12 +26,12 @@ namespace Tornelio.Data
 		private int CheckedResourceId { get; set; }
 
 		private Context _Context;
-		private List<Tag> _InitialSelected;
+		private List<Tag> _Selected;
 		public List<EditTagItem> Tags { get; set; }
 		public EditTagAdapter(Context ctx, List<Tag> selected)
 		{
 			_Context = ctx;
-			_InitialSelected = selected;
+			_Selected = selected;
 			//setup resource IDs
 			RowResourceId = ctx.Resources.GetIdentifier("edittagrow", "layout", ctx.PackageName);
 			TextResourceId = ctx.Resources.GetIdentifier("editTagText", "id", ctx.PackageName);
@@ -46,7 +46,7 @@ namespace Tornelio.Data
 			foreach (var tag in all)
 			{
 				var etag = new EditTagItem(tag);
-				etag.Checked = _InitialSelected.SingleOrDefault(t => t.Id == tag.Id) != null;
+				etag.Checked = _Selected.SingleOrDefault(t => t.Id == tag.Id) != null;
 				Tags.Add(etag);
 			}
 		}
@@ -85,7 +85,7 @@ namespace Tornelio.Data
 
 		public void AddItem(Tag t)
 		{
-			_InitialSelected.Add(t);
+			_Selected.Add(t);
 			Update();
 			this.NotifyDataSetChanged();
 		}
@@ -93,9 +93,9 @@ namespace Tornelio.Data
 		public void ClickItem(int position)
 		{
 			Tags[position].Checked = !Tags[position].Checked;
-			_InitialSelected.RemoveAll(t => t.Id == Tags[position].Tag.Id);
+			_Selected.RemoveAll(t => t.Id == Tags[position].Tag.Id);
 			if (Tags[position].Checked)
-				_InitialSelected.Add(Tags[position].Tag);
+				_Selected.Add(Tags[position].Tag);
 			this.NotifyDataSetChanged();
 		}
 	}
