@@ -329,8 +329,8 @@ namespace Tornelio.Shared
 				}
 				for (int j = 0; j < group.Directions.Count; ++j)
 				{
-					var ing = group.Directions[j];
-					bldr.Append(ing.Text + Environment.NewLine);
+					var dir = group.Directions[j];
+					bldr.Append(dir.Text + Environment.NewLine);
 				}
 			}
 			return bldr.ToString();
