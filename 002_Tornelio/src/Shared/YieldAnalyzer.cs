@@ -42,10 +42,10 @@ namespace Tornelio.Shared
 								var group = match.Groups[idx];
 								if (group.Success)
 								{
-									Quantity scalePrefix = Quantity.Parse(group.Value) * scale;
+									Quantity scaledQuantity = Quantity.Parse(group.Value) * scale;
 									string prefix = result.Substring(0, group.Index + deltaLen).Trim();
 									string suffix = result.Substring(group.Index + group.Length + deltaLen).Trim();
-									string newValue = string.Format("{0}{1}{2}", prefix.Length == 0 ? "" : " ", scalePrefix.ToString(), suffix.Length == 0 ? "" : " ");
+									string newValue = string.Format("{0}{1}{2}", prefix.Length == 0 ? "" : " ", scaledQuantity.ToString(), suffix.Length == 0 ? "" : " ");
 									result = prefix + newValue + suffix;
 									// later groups keep their distance from the end, whatever whitespace was trimmed
 									deltaLen = result.Length - yield.TrimEnd().Length;
