@@ -2,7 +2,7 @@
  * SOAP proxy of the old shopping list service, written like SyncManager. The shopping list now
  * syncs through Tornelio.Api.Shopping, so the app only creates and aborts this proxy and calls
  * none of its operations. Their delegates are still declared beside it, so the event arguments
- * they name are here; what those operations answered is not known, so Result is an object.
+ * they name are here; as the app reads none of their results, Result is an object.
  */
 namespace Tornelio.Shared.Services.Shopping {
     using System.Diagnostics;
