@@ -122,7 +122,7 @@ namespace Tornelio
 		{
 			if (_AlertDialog != null)
 			{
-				var buttonPositive = _AlertDialog.GetButton(-1);
+				var buttonPositive = _AlertDialog.GetButton((int)DialogButtonType.Positive);
 				if (buttonPositive != null)
 				{
 					buttonPositive.Enabled = enabled;
