@@ -71,7 +71,7 @@ namespace Tornelio
 			}
 
 			//Setup view objects
-			var ctx = (Context)HomeActivity.Instance;
+			var ctx = HomeActivity.Instance;
 			var bld = new AlertDialog.Builder(ctx);
 			bld.SetTitle("Move to Aisle");
 
