@@ -123,7 +123,7 @@ namespace Tornelio
             _Items.Adapter = _Adapter;
         }
 
-        private void CookingSchedulesModified(List<DatabaseModification<CookingSchedule>> foo)
+        private void CookingSchedulesModified(List<DatabaseModification<CookingSchedule>> modifications)
         {
             if (this.Activity != null)
             {
