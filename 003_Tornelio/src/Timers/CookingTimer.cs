@@ -110,7 +110,7 @@ namespace Tornelio.Timers
 
 		public Java.Lang.Object CreateFromParcel(Android.OS.Parcel source)
 		{
-			return (T)_createFunc(source);
+			return _createFunc(source);
 		}
 
 		public Java.Lang.Object[] NewArray(int size)
