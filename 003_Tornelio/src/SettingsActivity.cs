@@ -156,9 +156,7 @@ namespace Tornelio
 					query = intent.GetStringExtra("query");
 				}
 				
-				int id = -1;
-				int.TryParse(intent.DataString, out id);
-				recipeId = id;
+				int.TryParse(intent.DataString, out recipeId);
 				
 				var intent2 = new Intent(this, typeof(HomeActivity));
 				intent2.SetAction(Android.Content.Intent.ActionSearch);
