@@ -176,9 +176,8 @@ namespace Tornelio
 		
 		protected override void OnPause ()
 		{
-			var timerPrefs = this.FindPreference("timerSound");
-			var sharedTimerPrefs = (TimerSoundListPreference)timerPrefs;
-			sharedTimerPrefs.StopSound();
+			var timerSound = (TimerSoundListPreference)this.FindPreference("timerSound");
+			timerSound.StopSound();
 			
 			base.OnPause ();
 		}
