@@ -77,8 +77,8 @@ namespace Tornelio
 				{
 					_ErrorDialog = ProgressDialog.Show(this, string.Empty, "Generating error report, please wait...", true, false);
 			
-					var threadDialog = new Thread(GenerateReport);
-					threadDialog.Start();
+					var reportThread = new Thread(GenerateReport);
+					reportThread.Start();
 				}
 				else
 				{
