@@ -120,7 +120,7 @@ namespace Tornelio.Timers
 			}
 		}
 
-		// A timer added after the last one was dismissed, while the worker was still ending, could not start it.
+		// Starts the worker again when timers are left, such as one added after the last was dismissed while the worker was still ending.
 		private void TimerWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			if (Timers.Count > 0)
