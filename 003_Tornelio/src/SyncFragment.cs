@@ -58,16 +58,16 @@ namespace Tornelio
 			base.OnCreateView (inflater, container, savedInstanceState);
 
 			// init the view
-			var myInf = inflater.Inflate (Resource.Layout.syncfragment, container, false);
+			var view = inflater.Inflate (Resource.Layout.syncfragment, container, false);
 
 			// store references to things
-			TextView = myInf.FindViewById<TextView> (Resource.Id.syncTextView);
+			TextView = view.FindViewById<TextView> (Resource.Id.syncTextView);
 			TextView.Text = _Text;
 
 			// find out the status
-			myInf.Visibility = _Visible ? ViewStates.Visible : ViewStates.Gone;
+			view.Visibility = _Visible ? ViewStates.Visible : ViewStates.Gone;
 
-			return myInf;
+			return view;
 		}
 	
 		public override void OnCreate (Bundle bundle)
