@@ -64,10 +64,10 @@ namespace Tornelio
 
 			var tags = RecipeDataContext.Instance.GetAllTags();
 			var anyTagChecked = false;
-			foreach (var x in tags)
+			foreach (var tag in tags)
 			{
-				var tagId = x.Id;
-				var tagText = x.Text.ToLower().Trim();
+				var tagId = tag.Id;
+				var tagText = tag.Text.ToLower().Trim();
 				var tagFilterBoolean = TornelioApplication.Instance.FilterTagBooleans[tagId];
 				if (tagFilterBoolean)
 					anyTagChecked = true;
@@ -123,14 +123,14 @@ namespace Tornelio
 
 			var sources = RecipeDataContext.Instance.GetRecipeSources();
 			var anySourceChecked = false;
-			foreach (var x in sources)
+			foreach (var source in sources)
 			{
-				var sourceId = x.Name;
+				var sourceId = source.Name;
 				var sourceFilterBoolean = TornelioApplication.Instance.FilterSourceBooleans[sourceId];
 				if (sourceFilterBoolean)
 					anySourceChecked = true;
 				var sourceFilterCheckBox = CreateCheckbox(context);
-				sourceFilterCheckBox.Text = x.Name;
+				sourceFilterCheckBox.Text = source.Name;
 				sourceFilterCheckBox.Checked = sourceFilterBoolean;
 				sourceListContainer.AddView(sourceFilterCheckBox, layoutParams);
 				sourceFilterCheckBox.Click += (object sender, EventArgs e) =>
