@@ -125,8 +125,8 @@ namespace Tornelio
 			var anySourceChecked = false;
 			foreach (var source in sources)
 			{
-				var sourceId = source.Name;
-				var sourceFilterBoolean = TornelioApplication.Instance.FilterSourceBooleans[sourceId];
+				var sourceName = source.Name;
+				var sourceFilterBoolean = TornelioApplication.Instance.FilterSourceBooleans[sourceName];
 				if (sourceFilterBoolean)
 					anySourceChecked = true;
 				var sourceFilterCheckBox = CreateCheckbox(context);
@@ -135,7 +135,7 @@ namespace Tornelio
 				sourceListContainer.AddView(sourceFilterCheckBox, layoutParams);
 				sourceFilterCheckBox.Click += (object sender, EventArgs e) =>
 				{
-					TornelioApplication.Instance.FilterSourceBooleans[sourceId] = sourceFilterCheckBox.Checked;
+					TornelioApplication.Instance.FilterSourceBooleans[sourceName] = sourceFilterCheckBox.Checked;
 					var sourceFilterOn = TornelioApplication.Instance.SourceFilterCount > 0;
 					allSources.Checked = !sourceFilterOn;
 					allSources.Clickable = sourceFilterOn;
