@@ -27,7 +27,7 @@ namespace Tornelio {
 			LinearLayout.LayoutParams layoutParams = new RadioGroup.LayoutParams(RadioGroup.LayoutParams.WrapContent, (int)Math.Round(Resources.DisplayMetrics.Density * 38f));
 
 			// Sort order radio buttons
-			var listWithTags = contentView.FindViewById<LinearLayout>(Resource.Id.SortFilterDialogListContainer);
+			var sortListContainer = contentView.FindViewById<LinearLayout>(Resource.Id.SortFilterDialogListContainer);
 			var sortRadioGroup = new RadioGroup(Activity);
 			var sortChoices = Resources.GetStringArray(Resource.Array.sort_choices);
 			RadioButton checkedRadioButton = null;
@@ -45,7 +45,7 @@ namespace Tornelio {
 			if (checkedRadioButton != null)
 				checkedRadioButton.Checked = true;
 			// Add the radio buttons to the dialog
-			listWithTags.AddView(sortRadioGroup);
+			sortListContainer.AddView(sortRadioGroup);
 			sortRadioGroup.CheckedChange += (sender, e) => {
 				if (TornelioApplication.Instance != null) {
 					var index = sortRadioGroup.IndexOfChild(sortRadioGroup.FindViewById(e.CheckedId));
