@@ -79,18 +79,16 @@ namespace Tornelio.Data
 
         public static void TrackTimedEvent(String eventText)
         {
-            string key = eventText;
             Dictionary<string, string> properties = new Dictionary<string, string>();
             properties.Add("Started", DateTime.UtcNow.ToString());
-            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(key, properties);
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(eventText, properties);
         }
 
         public static void EndTimedEvent(String eventText)
         {
-            string key = eventText;
             Dictionary<string, string> properties = new Dictionary<string, string>();
             properties.Add("Ended", DateTime.UtcNow.ToString());
-            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(key, properties);
+            Microsoft.AppCenter.Analytics.Analytics.TrackEvent(eventText, properties);
         }
 
         public static void Reset()
