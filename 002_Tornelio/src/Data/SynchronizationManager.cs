@@ -2753,7 +2753,7 @@ namespace Tornelio.Data
 
             for (var i = 0; i < result.Recipes.Length; i++)
             {
-                var r = this.Db.GetRecipeByRemoteId((int)result.Recipes[i]);
+                var r = this.Db.GetRecipeByRemoteId(result.Recipes[i]);
                 if (r == null)
                     continue;
                 var mr = this.Db.GetMenuRecipeByRecipeId(m.Id, r.Id);
