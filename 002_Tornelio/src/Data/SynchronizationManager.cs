@@ -1972,32 +1972,32 @@ namespace Tornelio.Data
                                             {
                                                 lock (RecipeDataContext.Instance)
                                                 {
-                                                    var ing = Db.Table<ShoppingListAisle>().Where(t => t.RemoteId == r.ServerId).SingleOrDefault();
+                                                    var aisle = Db.Table<ShoppingListAisle>().Where(t => t.RemoteId == r.ServerId).SingleOrDefault();
 
                                                     if (r.Deleted)
                                                     {
-                                                        if (ing != null)
-                                                            Db.Delete(ing);
+                                                        if (aisle != null)
+                                                            Db.Delete(aisle);
                                                     }
                                                     else
                                                     {
-                                                        if (ing == null)
+                                                        if (aisle == null)
                                                         {
-                                                            ing = new ShoppingListAisle();
-                                                            Db.Insert(ing);
+                                                            aisle = new ShoppingListAisle();
+                                                            Db.Insert(aisle);
                                                         }
 
                                                         if (r.ServerId.HasValue)
                                                         {
-                                                            ing.RemoteId = r.ServerId.Value;
+                                                            aisle.RemoteId = r.ServerId.Value;
                                                         }
 
-                                                        ing.DisplayOrder = r.DisplayOrder;
-                                                        ing.LastModified = r.LastModified;
-                                                        ing.Title = r.Title;
-                                                        Db.Update(ing);
+                                                        aisle.DisplayOrder = r.DisplayOrder;
+                                                        aisle.LastModified = r.LastModified;
+                                                        aisle.Title = r.Title;
+                                                        Db.Update(aisle);
 
-                                                        var groupTags = Db.Table<ShoppingListAisleItem>().Where(a => a.AisleId == ing.RemoteId).ToList();
+                                                        var groupTags = Db.Table<ShoppingListAisleItem>().Where(a => a.AisleId == aisle.RemoteId).ToList();
                                                         foreach (var g in groupTags)
                                                         {
                                                             if (!r.Groups.Contains(g.GroupId))
@@ -2012,7 +2012,7 @@ namespace Tornelio.Data
                                                             if (it == null)
                                                             {
                                                                 it = new ShoppingListAisleItem();
-                                                                it.AisleId = ing.RemoteId;
+                                                                it.AisleId = aisle.RemoteId;
                                                                 it.GroupId = id;
                                                                 it.DisplayOrder = i;
                                                                 Db.Insert(it);
