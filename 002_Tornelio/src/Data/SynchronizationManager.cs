@@ -1133,26 +1133,26 @@ namespace Tornelio.Data
 
                                 var result = this.Service.ModifyRelatedRecipes(this.UserToken, subset.ToArray());
                                 Db.BeginModificationBatch();
-                                foreach (var tsResult in result.Results)
+                                foreach (var relatedResult in result.Results)
                                 {
-                                    if (tsResult.Success)
+                                    if (relatedResult.Success)
                                     {
-                                        var ts = relatedsToSync.SingleOrDefault(rec => rec.Id == tsResult.ClientId);
-                                        if (ts != null)
+                                        var related = relatedsToSync.SingleOrDefault(rec => rec.Id == relatedResult.ClientId);
+                                        if (related != null)
                                         {
-                                            if (tsResult.Delete)
+                                            if (relatedResult.Delete)
                                             {
                                                 lock (RecipeDataContext.Instance)
                                                 {
-                                                    Db.Delete(ts);
+                                                    Db.Delete(related);
                                                 }
                                             }
                                             else
                                             {
-                                                ts.RemoteId = tsResult.ServerId;
-                                                ts.ModifiedLocally = false;
+                                                related.RemoteId = relatedResult.ServerId;
+                                                related.ModifiedLocally = false;
                                                 lock (RecipeDataContext.Instance)
-                                                    Db.Update(ts);
+                                                    Db.Update(related);
 
                                             }
                                         }
