@@ -166,7 +166,7 @@ namespace Tornelio
             return _DayAdapter.GetItem(position);
         }
 
-        private void CookingSchedulesModified(List<DatabaseModification<CookingSchedule>> foo)
+        private void CookingSchedulesModified(List<DatabaseModification<CookingSchedule>> modifications)
         {
             if (this.Activity != null)
             {
