@@ -187,10 +187,10 @@ namespace Tornelio
 
 			_Title.Text = Menu.Title;
 
-			var quant = from r in Menu.Recipes select r.Title;
+			var titles = from r in Menu.Recipes select r.Title;
 
 			_Recipes = view.FindViewById<ListView> (Resource.Id.listRecipes);
-			_RecipeAdapter = new ArrayAdapter<string>(Activity, Resource.Layout.recipe_list_item, quant.ToArray());
+			_RecipeAdapter = new ArrayAdapter<string>(Activity, Resource.Layout.recipe_list_item, titles.ToArray());
 
 			_Recipes.Adapter = _RecipeAdapter;
 
