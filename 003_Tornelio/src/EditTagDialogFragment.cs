@@ -144,7 +144,7 @@ namespace Tornelio
 			};
 
 			// listview
-			_Adapter = new EditTagAdapter ((Context)Activity, SelectedTags);
+			_Adapter = new EditTagAdapter (Activity, SelectedTags);
 
 			_List = view.FindViewById<ListView> (Resource.Id.tagList);
 			_List.Adapter = _Adapter;
@@ -193,7 +193,7 @@ namespace Tornelio
 				// to the UI thread, which is where the adapter's list view must be updated.
 				if (Activity != null) {
 					// tell the Adapter that things changed
-					Utility.RunOnUIThread ((Context)Activity, () => {
+					Utility.RunOnUIThread (Activity, () => {
 						if (_Adapter != null) { _Adapter.Update (); _Adapter.NotifyDataSetChanged (); }
 					});
 				}
