@@ -478,7 +478,7 @@ namespace Tornelio
 				}
 				else
 				{
-					return (string)originalQty;
+					return originalQty;
 				}
 			}
 			else
