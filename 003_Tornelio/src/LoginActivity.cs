@@ -181,23 +181,20 @@ namespace Tornelio
 						Analytics.QueueStartActivityForInitialization(this);
 					}
 
-					var email = _Email;
-					var pass = _Password;
-
 					// Both fields must be filled. Otherwise the first empty one, email before
 					// password, is reported.
-					if (!string.IsNullOrEmpty(email.Text) && !string.IsNullOrEmpty(pass.Text))
+					if (!string.IsNullOrEmpty(_Email.Text) && !string.IsNullOrEmpty(_Password.Text))
 					{
 						ShowProgress();
-						PepperApp.Login(email.Text, pass.Text);
+						PepperApp.Login(_Email.Text, _Password.Text);
 					}
 					else
 					{
-						if (string.IsNullOrEmpty(email.Text))
+						if (string.IsNullOrEmpty(_Email.Text))
 						{
 							ShowError("Email is required");
 						}
-						else if (string.IsNullOrEmpty(pass.Text))
+						else if (string.IsNullOrEmpty(_Password.Text))
 						{
 							ShowError("Password is required");
 						}
