@@ -20,7 +20,6 @@ using Tornelio.Shared;
 using System.ComponentModel;
 using System.Net.NetworkInformation;
 
-using Tornelio.Shared;
 using System.Security.Cryptography;
 
 namespace Tornelio
