@@ -581,8 +581,8 @@ namespace Tornelio
         private void DetermineDevice()
         {
             var deviceType = Android.OS.Build.Model.ToLower();
-            int sizeLarge = ((int)Resources.Configuration.ScreenLayout) & ((int)Android.Content.Res.ScreenLayout.SizeMask);
-            Utility.Log("Device size: " + sizeLarge);
+            int screenSize = ((int)Resources.Configuration.ScreenLayout) & ((int)Android.Content.Res.ScreenLayout.SizeMask);
+            Utility.Log("Device size: " + screenSize);
             if (deviceType.Contains("nookcolor") || deviceType.Contains("bnrv200"))
             {
                 TornelioApplication.DeviceModel = Tornelio.DeviceModel.NookColor;
@@ -598,7 +598,7 @@ namespace Tornelio
                 TornelioApplication.DeviceModel = Tornelio.DeviceModel.AmazonKindleFire;
                 DeviceIdiom = InterfaceIdiom.Tablet;
             }
-            else if (sizeLarge >= 3)
+            else if (screenSize >= 3)
             {
                 TornelioApplication.DeviceModel = Tornelio.DeviceModel.AndroidTablet;
                 DeviceIdiom = InterfaceIdiom.Tablet;
