@@ -598,7 +598,7 @@ namespace Tornelio
                 TornelioApplication.DeviceModel = Tornelio.DeviceModel.AmazonKindleFire;
                 DeviceIdiom = InterfaceIdiom.Tablet;
             }
-            else if (screenSize >= 3)
+            else if (screenSize >= (int)Android.Content.Res.ScreenLayout.SizeLarge)
             {
                 TornelioApplication.DeviceModel = Tornelio.DeviceModel.AndroidTablet;
                 DeviceIdiom = InterfaceIdiom.Tablet;
