@@ -600,7 +600,6 @@ namespace Tornelio
                 else
                 {
                     MenuInflater.Inflate(Resource.Menu.sub_recipe_detail_menu, menu);
-                    ImageView temp = FindViewById<ImageView>(Android.Resource.Id.Home);
                 }
                 if (!PepperApp.IsCookModeAvailable)
                     this.HideCookNowMenuOption(menu);
