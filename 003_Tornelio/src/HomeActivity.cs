@@ -883,7 +883,7 @@ namespace Tornelio
                 Fragment currentFragment = this.CurrentFragment;
                 RecipeDetailFragment recipeDetailFragment = RecipeDetailFragment.NewInstance(recipeId, String.Empty);
                 FragmentTransaction fragTransaction = FragmentManager.BeginTransaction();
-                fragTransaction.Replace(Resource.Id.main_content, (Fragment)recipeDetailFragment, RECIPE_DETAIL_TAG);
+                fragTransaction.Replace(Resource.Id.main_content, recipeDetailFragment, RECIPE_DETAIL_TAG);
 
                 if (currentFragment != null)
                     fragTransaction.Remove(currentFragment);
@@ -973,7 +973,7 @@ namespace Tornelio
             Fragment currentFragment = this.CurrentFragment;
             MenuDetailFragment menuDetailFragment = MenuDetailFragment.NewInstance(menuId);
             FragmentTransaction fragTransaction = FragmentManager.BeginTransaction();
-            fragTransaction.Replace(Resource.Id.main_content, (Fragment)menuDetailFragment);
+            fragTransaction.Replace(Resource.Id.main_content, menuDetailFragment);
 
             if (currentFragment != null)
                 fragTransaction.Remove(currentFragment);
