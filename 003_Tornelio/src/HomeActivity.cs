@@ -394,9 +394,8 @@ namespace Tornelio
                 {
                     query = intent.GetStringExtra(SearchManager.Query);
                 }
-                int recipeId = -1;
-                int.TryParse(intent.DataString, out recipeId);
-                int searchRecipeId = recipeId;
+                int searchRecipeId = -1;
+                int.TryParse(intent.DataString, out searchRecipeId);
                 Utility.Log("search recipe id: " + searchRecipeId);
                 PepperApp.BlockResumeSync = true;
                 if (searchRecipeId == 0)
