@@ -814,7 +814,7 @@ namespace Tornelio
             if (position == NavIndex)
             {
                 // might be in detail screen
-                bool consumed = BackFromDetail();
+                BackFromDetail();
                 return;
             }
 			NavigateFromDrawer(position);
