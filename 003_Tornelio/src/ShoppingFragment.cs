@@ -28,7 +28,7 @@ namespace Tornelio
 		ExpandableListView _List;
 		TextView _NoItems;
 		List<ShoppingListItem> _UnsortedItems; // recipe items
-		List<ShoppingListItem> _NonRecipeIems;
+		List<ShoppingListItem> _NonRecipeItems;
 
 		TextView PaddingFooter;
 
@@ -272,8 +272,8 @@ namespace Tornelio
 
 										foreach(ShoppingListItem item in removeItem_.Items)
 										{
-											if(_NonRecipeIems.Contains(item)) {
-												_NonRecipeIems.Remove(item);
+											if(_NonRecipeItems.Contains(item)) {
+												_NonRecipeItems.Remove(item);
 											}
 										}
 									}
@@ -282,7 +282,7 @@ namespace Tornelio
 									}
 								}
 
-								_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems);
+								_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeItems);
 								_UnsortedAdapter.NotifyDataSetChanged();
 
 								_Adapter.DeleteItem(groupPos, childPos);
@@ -332,8 +332,8 @@ namespace Tornelio
 		{
 
 			_UnsortedItems = PepperApp.ShoppingData.UnsortedItems;
-			_NonRecipeIems = PepperApp.ShoppingData.NonRecipeItems;
-			_UnsortedAdapter = new Tornelio.Data.ShoppingListUnsortedAdapter(Activity, PepperApp.ShoppingListMode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems, Resource.Layout.shopping_item_unsorted, Resource.Id.shopping_item_text, Resource.Id.shopping_item_quantity, Resource.Drawable.bg_item);
+			_NonRecipeItems = PepperApp.ShoppingData.NonRecipeItems;
+			_UnsortedAdapter = new Tornelio.Data.ShoppingListUnsortedAdapter(Activity, PepperApp.ShoppingListMode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeItems, Resource.Layout.shopping_item_unsorted, Resource.Id.shopping_item_text, Resource.Id.shopping_item_quantity, Resource.Drawable.bg_item);
 			_UnsortedList.Adapter = _UnsortedAdapter;
 			_UnsortedAdapter.NotifyDataSetChanged();
 			_UnsortedList.InvalidateViews();
@@ -441,8 +441,8 @@ namespace Tornelio
 
 						_UnsortedAdapter.Items.Remove(item);
 
-						if(_NonRecipeIems.Contains(item)) {
-							_NonRecipeIems.Remove(item);
+						if(_NonRecipeItems.Contains(item)) {
+							_NonRecipeItems.Remove(item);
 						}
 						
 						_UnsortedAdapter.NotifyDataSetChanged ();
@@ -626,8 +626,8 @@ namespace Tornelio
 				}
 				
 				_UnsortedItems.Add(item);
-				_NonRecipeIems.Add (item);
-				_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeIems);
+				_NonRecipeItems.Add (item);
+				_UnsortedAdapter.UpdateData(_Adapter.Mode == ShoppingListMode.ByAisle ? _UnsortedItems : _NonRecipeItems);
 				_UnsortedAdapter.NotifyDataSetChanged();
 
 				ShoppingAnalyzerQueue.AnalyzeItem (item);
