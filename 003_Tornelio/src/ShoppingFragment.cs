@@ -36,9 +36,7 @@ namespace Tornelio
 		
 		public static ShoppingFragment NewInstance()
 		{
-			var frag1 = new ShoppingFragment();
-			
-			return frag1;
+			return new ShoppingFragment();
 		}
 		
 		public override void OnCreate(Bundle savedInstanceState)
