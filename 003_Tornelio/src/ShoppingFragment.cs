@@ -347,15 +347,15 @@ namespace Tornelio
 
 						bool modifedListdata = false;
 						var updatedItems = new List<int>();
-						foreach(var lingItem in _UnsortedAdapter.Items.Where(i => i.IngredientClientId == ing.Id))
+						foreach(var unsortedItem in _UnsortedAdapter.Items.Where(i => i.IngredientClientId == ing.Id))
 						{
 							// calling fill parser values because unsorted items don't have parsed values filled in
-							Tornelio.Data.RecipeDataContext.Instance.FillParserValues(lingItem);
+							Tornelio.Data.RecipeDataContext.Instance.FillParserValues(unsortedItem);
 							//Try adding this item to its respective recipe section
-							bool itemInRefreshedSection = _Adapter.AddManualItemToMergedList(lingItem);
+							bool itemInRefreshedSection = _Adapter.AddManualItemToMergedList(unsortedItem);
 							if (itemInRefreshedSection) {
 								//Remove item from unsorted list
-								removeItems.Add(lingItem);
+								removeItems.Add(unsortedItem);
 								modifedListdata = true;
 							}
 						}
