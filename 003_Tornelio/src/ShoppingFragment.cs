@@ -345,7 +345,7 @@ namespace Tornelio
 					{
 						var removeItems = new List<ShoppingListItem>();
 
-						bool modifedListdata = false;
+						bool modifiedListData = false;
 						var updatedItems = new List<int>();
 						foreach(var unsortedItem in _UnsortedAdapter.Items.Where(i => i.IngredientClientId == ing.Id))
 						{
@@ -356,7 +356,7 @@ namespace Tornelio
 							if (itemInRefreshedSection) {
 								//Remove item from unsorted list
 								removeItems.Add(unsortedItem);
-								modifedListdata = true;
+								modifiedListData = true;
 							}
 						}
 						if (removeItems.Count > 0) 
@@ -367,7 +367,7 @@ namespace Tornelio
 							_UnsortedAdapter.NotifyDataSetChanged ();
 						}
 
-						if (modifedListdata) 
+						if (modifiedListData) 
 						{
 							ExpandSorted ();
 							_Adapter.NotifyDataSetChanged ();
