@@ -266,9 +266,9 @@ namespace Tornelio
 								{
 									try 
 									{
-										MergedShoppingListItem removeItem_ = _Adapter.ItemsByAisle[groupPos].Items[childPos];
+										MergedShoppingListItem removeMergedItem = _Adapter.ItemsByAisle[groupPos].Items[childPos];
 
-										foreach(ShoppingListItem item in removeItem_.Items)
+										foreach(ShoppingListItem item in removeMergedItem.Items)
 										{
 											if(_NonRecipeItems.Contains(item)) {
 												_NonRecipeItems.Remove(item);
