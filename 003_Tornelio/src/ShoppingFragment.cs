@@ -534,12 +534,12 @@ namespace Tornelio
 					if(newSection == null) {
 
 						if (selectedItem is ShoppingListGroup) {
-							var sitem = RecipeDataContext.Instance.GetShoppingListAisleForGroup((ShoppingListGroup)selectedItem);
+							var aisle = RecipeDataContext.Instance.GetShoppingListAisleForGroup((ShoppingListGroup)selectedItem);
 
-							if (sitem == null) {
+							if (aisle == null) {
 								newSection = new MergedShoppingListGroup ((ShoppingListGroup)selectedItem);
 							} else {
-								newSection = new MergedShoppingListGroup (sitem);
+								newSection = new MergedShoppingListGroup (aisle);
 							}
 
 						}
