@@ -217,8 +217,7 @@ namespace Tornelio
 			_Adapter.Mode = PepperApp.ShoppingListMode;
 			_Adapter.ItemEdit += (groupPos, childPos, button) => 
 				{
-					var parentView = button.Parent;
-					var container = (RelativeLayout)parentView;
+					var container = (RelativeLayout)button.Parent;
 					
 					container.SetBackgroundDrawable(Resources.GetDrawable(Resource.Drawable.bg_item_selected));
 					PopupMenu popup = new PopupMenu(Activity, button);
