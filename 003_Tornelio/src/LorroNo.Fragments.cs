@@ -148,8 +148,6 @@ namespace Tornelio
 
             if (requestCode == 1400 && resultCode == (int)Android.App.Result.Ok)
             {
-                string path = data.Data.Path;
-
                 Utility.Log("selected image path: " + data.Data.Path);
                 Bitmap image = DecodeUri(data.Data);
                 this.ImageButton.SetImageBitmap(image);
