@@ -450,7 +450,7 @@ namespace Tornelio
                 if (Selected != null)
                 {
                     var item = e.Item;
-                    Selected((Items[item.Order]));
+                    Selected(Items[item.Order]);
                 }
             };
         }
