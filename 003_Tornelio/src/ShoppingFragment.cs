@@ -314,15 +314,15 @@ namespace Tornelio
 
 			NewUnsortedAdapter();
 
-			DateTime x = DateTime.Now;
+			DateTime begin = DateTime.Now;
 			Console.WriteLine("pre reload data");
 			ExpandSorted();
 
 			_Adapter.NotifyDataSetChanged();
-			Console.WriteLine("shopping reload data: " + (DateTime.Now - x).TotalMilliseconds);
+			Console.WriteLine("shopping reload data: " + (DateTime.Now - begin).TotalMilliseconds);
 
 			LayoutTables();
-			Console.WriteLine("shopping UI: " + (DateTime.Now - x).TotalMilliseconds);
+			Console.WriteLine("shopping UI: " + (DateTime.Now - begin).TotalMilliseconds);
 		}
 
 		void NewUnsortedAdapter()
